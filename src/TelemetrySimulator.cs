@@ -1,0 +1,254 @@
+using System.IO.MemoryMappedFiles;
+using System.Text;
+
+namespace SyvaVex;
+
+/// <summary>
+/// Schreibt simulierte Telemetrie in eine benannte Dateizuordnung, damit sich das
+/// Auslesen ohne laufendes Spiel testen lässt: Auftragsannahme, Fahrt, Tankstopp,
+/// Ablieferung.
+/// </summary>
+[System.Runtime.Versioning.SupportedOSPlatform("windows")]
+public sealed class TelemetrySimulator : IDisposable
+{
+    public const string DefaultMapName = "Local\\SyvaVexTest";
+
+    private readonly MemoryMappedFile _file;
+    private readonly MemoryMappedViewAccessor _view;
+    private readonly Action<string> _log;
+    private ulong _tick;
+    private uint _spielminuten;
+
+    public TelemetrySimulator(string? mapName = null, Action<string>? log = null)
+    {
+        _log = log ?? Console.WriteLine;
+        // Name and size must match what the reader opens; the view below covers the same 32768
+        // bytes, and every offset written here must lie inside them.
+        _file = MemoryMappedFile.CreateOrOpen(mapName ?? DefaultMapName, 32768,
+            MemoryMappedFileAccess.ReadWrite);
+        _view = _file.CreateViewAccessor(0, 32768, MemoryMappedFileAccess.ReadWrite);
+    }
+
+    /// <summary>
+    /// Eckdaten einer simulierten Fahrt.
+    /// </summary>
+    public sealed record Scenario
+    {
+        public string Game { get; init; } = "ETS2";
+        public string CitySrc { get; init; } = "Duisburg";
+        public string CityDst { get; init; } = "Kopenhagen";
+        public string CompanySrc { get; init; } = "Euroacres";
+        public string CompanyDst { get; init; } = "Nordsped";
+        public float StartX { get; init; } = -10664.9f;
+        public float StartZ { get; init; } = -5849f;
+        public float ZielX { get; init; } = -3500f;
+        public float ZielZ { get; init; } = -15400f;
+        public string Cargo { get; init; } = "Stahlrohre";
+        public string Truck { get; init; } = "Scania R 450";
+        public string Market { get; init; } = "Frachtmarkt";
+        public float CargoMassKg { get; init; } = 18400;
+        public uint PlannedDistanceKm { get; init; } = 720;
+        /// <summary>Strecke, die die gefahrene Fahrt ergibt.</summary>
+        public float DrivenDistanceKm { get; init; } = 734;
+        public float CargoDamage { get; init; } = 0.043f;
+        public long Revenue { get; init; } = 15230;
+        public float OdometerStartKm { get; init; } = 128_450;
+        public float TankCapacityLiters { get; init; } = 700;
+        public float SpeedLimitKmh { get; init; } = 90;
+        /// <summary>Gefahrene km je echter Stunde; bei 0 dauert die Fahrt 20 Schritte.</summary>
+        public float KmJeEchterStunde { get; init; } = 98;
+    }
+
+    public async Task RunScenarioAsync(Scenario scenario, double speed = 1.0, CancellationToken ct = default)
+    {
+        // One step lasts 200 ms divided by speed but never less than 20 ms, so a speed above 10
+        // gives no further speed-up. A speed of zero or less gives no valid step length here.
+        var step = TimeSpan.FromMilliseconds(Math.Max(20, 200 / speed));
+        Reset(scenario);
+
+        _log(UiText.F("[Simulator] Spiel läuft ({0}), kein Auftrag.", scenario.Game));
+        await IdleAsync(10, step, ct);                              // 2 s ohne Auftrag
+
+        // --- Auftrag angenommen ---
+        WriteString(3004, scenario.CitySrc);
+        WriteString(2748, scenario.CityDst);
+        WriteString(3132, scenario.CompanySrc);
+        WriteString(2876, scenario.CompanyDst);
+        WriteString(2620, scenario.Cargo);
+        WriteString(3404, scenario.Market, 32);
+        _view.Write(748, scenario.CargoMassKg);
+        _view.Write(100, scenario.PlannedDistanceKm);
+        _view.Write(4000, (ulong)scenario.Revenue);
+        WriteBool(4300, true);
+        Touch();
+        _log("[Simulator] Auftrag angenommen: " + scenario.CitySrc + " -> " + scenario.CityDst);
+        await IdleAsync(10, step, ct);
+
+        // --- Fahrt ---
+        var m90ProKmh = scenario.KmJeEchterStunde > 0 ? (float?)scenario.KmJeEchterStunde : null;
+        // Converts distance and speed into the number of steps, so the drive lasts about as long
+        // in real time as the truck would need. Example: 734 km at 98 km/h is about 26964 s; with
+        // 0.2 s steps that gives 134820 steps. A KmJeEchterStunde of zero or less falls back to 20
+        // steps.
+        var driveTicks = m90ProKmh is { } a
+            ? (int)Math.Ceiling(scenario.DrivenDistanceKm / a * 3600 / step.TotalSeconds)
+            : 20;
+        // At least 20 steps, so the start phase and the yard-entry phase, each 10 % of the drive,
+        // still cover two steps.
+        driveTicks = Math.Max(20, driveTicks);
+        for (var i = 1; i <= driveTicks; i++)
+        {
+            ct.ThrowIfCancellationRequested();
+            var fortschritt = (double)i / driveTicks;
+            var odometer = scenario.OdometerStartKm + scenario.DrivenDistanceKm * i / driveTicks;
+            float Wert;
+            if (fortschritt < 0.1)          // Anfahrt
+                Wert = 45 + (float)fortschritt * 300;
+            else if (fortschritt > 0.9)     // Ausfahrt in den Hof
+                Wert = Math.Max(0, 80 - (float)(fortschritt - 0.9) * 700);
+            else                            // Landstraße mit Wellen
+                Wert = 78 + (float)Math.Sin(i * 0.7) * 9;
+            var kmh = Wert;
+            var restkm = scenario.DrivenDistanceKm * (1 - (float)fortschritt);
+
+            _view.Write(1056, odometer);
+            _view.Write(2200, (double)(scenario.StartX + (scenario.ZielX - scenario.StartX) * (float)fortschritt));
+            _view.Write(2208, 0.0);
+            _view.Write(2216, (double)(scenario.StartZ + (scenario.ZielZ - scenario.StartZ) * (float)fortschritt));
+            _view.Write(1468, scenario.CargoDamage * i / driveTicks);
+            _view.Write(948, kmh / 3.6f);
+            // Gear 0 below 10 km/h, otherwise 4 plus tens of km/h, capped at 12. Example: 78 km/h
+            // gives gear 11.
+            var gang = kmh < 10 ? 0 : Math.Min(12, 4 + (int)(kmh / 10));
+            _view.Write(504, gang);
+            _view.Write(508, gang);
+            _view.Write(1068, scenario.SpeedLimitKmh / 3.6f);
+            _view.Write(1060, restkm * 1000);
+            // Remaining time in seconds, only above 5 km/h, so a near-stop never divides by a tiny
+            // speed.
+            _view.Write(1064, kmh > 5 ? restkm / kmh * 3600 : 0);
+
+            // Tank sinkt gleichmäßig über die Fahrt.
+            _view.Write(1000, scenario.TankCapacityLiters * (0.85f - 0.4f * (float)fortschritt));
+            _view.Write(1008, restkm * 1.8f);
+            _view.Write(4000, (ulong)scenario.Revenue);
+            _spielminuten += 3;
+            _view.Write(64, _spielminuten);
+            Touch();
+            await Task.Delay(step, ct);
+
+            // Tankstopp zur Hälfte der Fahrt
+            if (i == driveTicks / 2)
+                await TankenAsync(scenario, step, ct);
+        }
+
+        // --- Ziel erreicht, Auftrag abgeliefert ---
+        _view.Write(948, 0.0f);
+        _view.Write(1060, 0.0f);
+        _view.Write(1064, 0.0f);
+        _log("[Simulator] Ziel erreicht.");
+        _view.Write(1460, scenario.DrivenDistanceKm);
+        _view.Write(1456, scenario.CargoDamage);
+        _view.Write(4208, scenario.Revenue);
+        _view.Write(448, _spielminuten);
+        // All job fields and the delivery flags are written before the single Touch, so a reader
+        // that waits for a tick change sees them together.
+        WriteBool(4303, true);
+        WriteBool(4301, true);
+        // Clears the flag set when the job was accepted.
+        WriteBool(4300, false);
+        Touch();
+        _log($"[Simulator] Abgeliefert: {scenario.DrivenDistanceKm:0} km, {scenario.Revenue} Verdienst.");
+
+        // Two idle phases with no change in between give 25 steps of pause after delivery.
+        await IdleAsync(15, step, ct);
+        await IdleAsync(10, step, ct);
+        _log("[Simulator] Szenario beendet.");
+    }
+
+    /// <summary>An der Tankstelle: Spielzeit läuft weiter, der Tank füllt sich.</summary>
+    private async Task TankenAsync(Scenario scenario, TimeSpan step, CancellationToken ct)
+    {
+        // The fill starts at 45 % of capacity, the level the fuel curve reaches at the end of the
+        // drive, not at the level actually reached at mid-trip.
+        var stand = scenario.TankCapacityLiters * 0.45f;
+        var ziel = scenario.TankCapacityLiters * 0.98f;
+        // Eight equal steps end exactly at 98 % of capacity.
+        var schritt = (ziel - stand) / 8;
+        _view.Write(948, 0.0f);
+        WriteBool(4308, true);
+        _log("[Simulator] An der Tankstelle.");
+        for (var i = 0; i < 8; i++)
+        {
+            stand += schritt;
+            _view.Write(1000, stand);
+            Touch();
+            await Task.Delay(step, ct);
+        }
+        WriteBool(4308, false);
+        Touch();
+        await Task.Delay(step, ct);
+        _log($"[Simulator] Getankt: {ziel - scenario.TankCapacityLiters * 0.45f:N0} l.");
+    }
+
+    /// <summary>
+    /// Setzt die ganze Dateizuordnung auf null und schreibt den Grundzustand:
+    /// Spiel läuft, Lkw steht mit angezogener Feststellbremse.
+    /// </summary>
+    public void Reset(Scenario scenario)
+    {
+        // Clears the block eight bytes at a time; this relies on 32768 being a multiple of 8, so
+        // the last write still fits.
+        for (var offset = 0; offset < 32768; offset += 8)
+            _view.Write(offset, 0UL);
+        WriteBool(0, true);
+        _view.Write(40, 12u);
+        _view.Write(52, scenario.Game == "ATS" ? 2u : 1u);
+        _view.Write(1056, scenario.OdometerStartKm);
+        _view.Write(700, 19f);
+        // Game time continues across repeated runs; only the first run starts at 17790 minutes.
+        _spielminuten = _spielminuten == 0 ? 17790u : _spielminuten;
+        _view.Write(64, _spielminuten);
+        _view.Write(704, scenario.TankCapacityLiters);
+        _view.Write(1000, scenario.TankCapacityLiters * 0.85f);
+        WriteBool(1576, true);
+        // The first word of the truck name, for example "Scania" from "Scania R 450".
+        WriteString(2364, scenario.Truck.Split(' ')[0]);
+        WriteString(2492, scenario.Truck);
+        Touch();
+    }
+
+    private async Task IdleAsync(int ticks, TimeSpan step, CancellationToken ct)
+    {
+        for (var i = 0; i < ticks; i++)
+        {
+            Touch();
+            await Task.Delay(step, ct);
+        }
+    }
+
+    /// <summary>Lebenszeichen.</summary>
+    private void Touch() => _view.Write(8, ++_tick);
+
+    private void WriteBool(int offset, bool value) => _view.Write(offset, value ? (byte)1 : (byte)0);
+
+    /// <summary>
+    /// Always writes size bytes and pads with zeros so a shorter value erases the old one. Longer
+    /// text is cut off at the byte limit, possibly in the middle of a UTF-8 character.
+    /// </summary>
+    private void WriteString(int offset, string value, int size = 64)
+    {
+        var bytes = Encoding.UTF8.GetBytes(value);
+        for (var i = 0; i < size; i++)
+            _view.Write(offset + i, i < bytes.Length ? bytes[i] : (byte)0);
+    }
+
+    /// <summary>
+    /// The view is released before the mapping it was created from.
+    /// </summary>
+    public void Dispose()
+    {
+        _view.Dispose();
+        _file.Dispose();
+    }
+}
