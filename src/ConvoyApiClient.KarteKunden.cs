@@ -133,7 +133,7 @@ public sealed partial class ConvoyApiClient
     /// Am Tankstopp melden. Liefert den Ruhe-Zustand und die Meldung
     /// des Servers zurück.
     /// </summary>
-    public async Task<(ApiResult Result, RestState? Rest, string Message)> TankstelleMeldenAsync(CancellationToken ct = default)
+    public async Task<(ApiResult Result, RestState? Ruhe, string Message)> TankstelleMeldenAsync(CancellationToken ct = default)
     {
         try
         {

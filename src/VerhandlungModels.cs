@@ -12,9 +12,6 @@ namespace SyvaVex;
 /// Grund draußen.
 /// </summary>
 
-/// <summary>Eine wiedergegebene Verhandlungszeile: Sprecherzuordnung plus Text.</summary>
-public sealed record VerhandlungZeile(string Speaker, string Text);
-
 /// <summary>
 /// Sanitisierter Verhandlungsstand für den Fahrer. Unbekannte Betriebsfelder
 /// (`sid`, `WindowTitle` …) sowie die rohen Assetnamen-Felder fehlen hier

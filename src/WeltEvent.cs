@@ -1,5 +1,3 @@
-using SyvaVex.Localization;
-
 namespace SyvaVex;
 
 /// <summary>
