@@ -11,6 +11,7 @@ namespace SyvaVex;
 public sealed partial record InviteInfo(string Id, string Code, string Role,
     int MaxUses, int Uses, DateTimeOffset? ExpiresAt, DateTimeOffset? RevokedAt)
 {
+    public bool Revoked => RevokedAt.HasValue;
     public bool Expired => ExpiresAt.HasValue && ExpiresAt.Value < DateTimeOffset.Now;
     /// <summary>
     /// Zero or negative MaxUses means unlimited; with MaxUses 5, the link counts as exhausted once
