@@ -4,7 +4,7 @@ using System.Text.Json.Serialization;
 namespace SyvaVex;
 
 /// <summary>Eine Zeile der Abrechnung. Type ist standardmaessig leer.</summary>
-public sealed record AbrechnungsZeile(string Label, long Amount, string Type = "")
+public sealed record AbrechnungsZeile(string Label, long Amount, string Type = "", string? Note = null)
 {
     /// <summary>
     /// A zero amount also counts as positive.

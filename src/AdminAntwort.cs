@@ -1,7 +1,7 @@
 namespace SyvaVex;
 
 /// <summary>Antwort des Administrationsgerüsts (Mahnung / Mahnungen erlassen).</summary>
-public sealed record AdminAntwort(bool Success, string Message, int Count = 0, long Sum = 0, int ArchivedCount = 0, long? Balance = null)
+public sealed record AdminAntwort(bool Success, string Message = "", int Count = 0, long Sum = 0, int ArchivedCount = 0, long? Balance = null)
 {
     /// <summary>Sachliche Kurzmeldung für die Ergebnisanzeige.</summary>
     public string ForderungenText(string name)

@@ -67,7 +67,8 @@ public sealed partial class ConvoyApiClient : IDisposable
         }
     }
 
-    /// Company directory together with the substitute drivers.
+    /// Company directory together with the substitute drivers, the open postings and the own
+    /// running application.
     public async Task<DirectoryResult> GetDirectoryAsync(CancellationToken ct = default)
     {
         // GetAsync's result may be null; both lists then fall back to empty, so the directory
@@ -76,7 +77,10 @@ public sealed partial class ConvoyApiClient : IDisposable
         var companies = (r?.Companies ?? new List<DirectoryDto>())
             .Select(f => new DirectoryEntry(f.Rank, f.Id ?? "", f.Name ?? "", f.Tag, f.HomeCity, f.Purpose,
                 f.Members, f.Jobs, f.DistanceKm, f.Revenue, f.IsMember, f.HasApplied, f.Kind ?? "FIRMA",
-                f.OwnerName, f.LevelName, f.CanApply, f.OwnerId, f.Hiring, f.Spielstil ?? ""))
+                f.OwnerName, f.LevelName, f.CanApply, f.OwnerId, f.Hiring, f.Spielstil ?? "",
+                (f.OpenPostings ?? []).Select(p => new JobPosting(
+                    p.Id ?? "", p.Position ?? "?", p.Detail,
+                    p.MinGames, p.MinKm, p.RequireVerified, p.Note, p.Applicants)).ToList()))
             .ToList();
         var substitutes = (r?.Substitutes ?? new List<SubstituteDto>())
             .Select(e => new SubstituteDriver(e.UserId ?? "", e.Name ?? "?", e.Discord ?? "", e.Twitch ?? "",
@@ -86,7 +90,13 @@ public sealed partial class ConvoyApiClient : IDisposable
                     .ToList(),
                 e.IsMe, e.HasAvatar, e.AvatarUpdatedAt))
             .ToList();
-        return new DirectoryResult(companies, substitutes);
+        // The job count and the verification thresholds fall back to -1, which marks them as
+        // unknown and keeps them apart from a real 0.
+        var own = r?.OwnApplication;
+        return new DirectoryResult(companies, substitutes, own is not null,
+            own?.CompanyId, own?.CompanyDone ?? false, own?.DriverRead ?? false, own?.Note,
+            own?.NoteRead ?? false, own?.NoteReplyRead ?? false, own?.Stellenid, own?.Vorname,
+            own?.CompanyName, own?.Jobs ?? -1, r?.VerificationMinJobs ?? -1, r?.VerificationMinKm ?? -1);
     }
 
     /// Booking breakdown of a job and the route actually driven.

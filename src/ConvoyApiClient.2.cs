@@ -325,39 +325,14 @@ public sealed partial class ConvoyApiClient : IDisposable
     // ------------------------------------------------------------------ Verzeichnis
 
     /// <summary>
-    /// Alle Speditionen mit offenen Stellen.
-    /// </summary>
-    public async Task<IReadOnlyList<DirectoryEntry>> GetDirectoryAsync(CancellationToken ct = default) =>
-        (await GetDirectoryFullAsync(ct)).Companies;
-
-    /// <summary>
     /// Das Verzeichnis und die eigene laufende Bewerbung (für den Bewerben-Schutz).
     /// </summary>
     public async Task<DirectoryResult> GetDirectoryFullAsync(CancellationToken ct = default)
     {
         // Any failure gives an empty directory with no own application, so the apply guard sees no
         // running application.
-        try
-        {
-            var list = await GetAsync<DirectoryListResponse>("api/companies/directory", ct);
-            var entries = (list?.Companies ?? []).Select(c => new DirectoryEntry(
-                c.Id ?? "", c.Name ?? "", c.Tag,
-                (c.OpenPostings ?? []).Select(p => new JobPosting(
-                    p.Id ?? "", p.Position ?? "?", p.Detail,
-                    p.MinGames, p.MinKm, p.RequireVerified, p.Note, p.Applicants)).ToList(),
-                c.Mitglieder, c.Fahraufträge)).ToList();
-
-            // The job count and the verification thresholds fall back to -1, which marks them as
-            // unknown and keeps them apart from a real 0.
-            return new DirectoryResult(entries, list?.OwnApplication is not null,
-                list?.OwnApplication?.CompanyId, list?.OwnApplication?.CompanyDone ?? false,
-                list?.OwnApplication?.DriverRead ?? false, list?.OwnApplication?.Note,
-                list?.OwnApplication?.NoteRead ?? false, list?.OwnApplication?.NoteReplyRead ?? false,
-                list?.OwnApplication?.Stellenid, list?.OwnApplication?.Vorname,
-                list?.OwnApplication?.CompanyName, list?.OwnApplication?.Jobs ?? -1,
-                list?.VerificationMinJobs ?? -1, list?.VerificationMinKm ?? -1);
-        }
-        catch { return new DirectoryResult([], false, null, false, false, null, false); }
+        try { return await GetDirectoryAsync(ct); }
+        catch { return new DirectoryResult([], []); }
     }
 
     /// <summary>

@@ -284,13 +284,13 @@ namespace SyvaVex
             // Null means the load failed. Every list inside a returned FriendList is non-null.
             if (dto == null) return null;
             return new FriendList(
-                (dto.Friends ?? new List<FriendDto>()).Select(f => new FriendInfo(f.Id ?? "", f.DisplayName ?? "", f.ActiveCompanyName ?? "", f.ActiveCompanyTag ?? "", f.Online)).ToList(),
+                (dto.Friends ?? new List<FriendDto>()).Select(ToInfo).ToList(),
                 (dto.RequestsIn ?? new List<FriendRequestDto>()).Select(ZuAnfrage).ToList(),
                 (dto.RequestsOut ?? new List<FriendRequestDto>()).Select(ZuAnfrage).ToList(),
-                (dto.Members ?? new List<FriendDto>()).Select(f => new FriendInfo(f.Id ?? "", f.DisplayName ?? "", f.ActiveCompanyName ?? "", f.ActiveCompanyTag ?? "", f.Online)).ToList(),
+                (dto.Members ?? new List<FriendDto>()).Select(ToInfo).ToList(),
                 (dto.Groups ?? new List<FriendGroupDto>()).Select(g => new FriendGroupInfo(g.Id ?? "", g.Name ?? "", g.PersonIds ?? new List<string>())).ToList(),
                 dto.Company?.Name, dto.Company?.Tag,
-                (dto.Blocked ?? new List<FriendDto>()).Select(f => new FriendInfo(f.Id ?? "", f.DisplayName ?? "", f.ActiveCompanyName ?? "", f.ActiveCompanyTag ?? "", f.Online)).ToList());
+                (dto.Blocked ?? new List<FriendDto>()).Select(ToInfo).ToList());
         }
 
         /// <summary>Nutzer blockieren.</summary>

@@ -41,8 +41,8 @@ public sealed partial class ConvoyApiClient : IDisposable
 
     /// <summary>Maps a stats payload (either endpoint) onto <see cref="DriverStats"/>.</summary>
     private static DriverStats StatsAbbilden(DriverStatsResponse p) => new(
-        UserId: p.Driver?.Id ?? "",
-        Name: p.Driver?.DisplayName ?? "",
+        DriverId: p.Driver?.Id ?? "",
+        DisplayName: p.Driver?.DisplayName ?? "",
         Role: p.Role ?? "DRIVER",
         Jobs: p.Totals?.Jobs ?? 0,
         DistanceKm: p.Totals?.DistanceKm ?? 0,
@@ -53,8 +53,8 @@ public sealed partial class ConvoyApiClient : IDisposable
         MonthJobs: p.Month?.Jobs ?? 0,
         MonthDistanceKm: p.Month?.DistanceKm ?? 0,
         MonthRevenue: p.Month?.Revenue ?? 0,
-        BestLongest: ToBest(p.Best?.Longest),
-        BestRichest: ToBest(p.Best?.Richest),
+        Longest: ToBest(p.Best?.Longest),
+        Richest: ToBest(p.Best?.Richest),
         CleanJobs: p.Best?.CleanJobs ?? 0,
         FirstJobAt: p.Best?.FirstJobAt,
         Rank: ToRank(p.Rank),
@@ -69,11 +69,11 @@ public sealed partial class ConvoyApiClient : IDisposable
         Season: p.Season is null ? null : new SeasonStanding(
             p.Season.Name ?? "", p.Season.Started, p.Season.DaysLeft,
             p.Season.Place, p.Season.DistanceKm, p.Season.Jobs),
-        LastRide: p.FahrArt,
+        FahrArt: p.FahrArt,
         RealJobs: p.Real?.Jobs ?? 0,
         RealKm: p.Real?.DistanceKm ?? 0,
-        RaceJobs: p.Renn?.Jobs ?? 0,
-        RaceKm: p.Renn?.DistanceKm ?? 0);
+        RennJobs: p.Renn?.Jobs ?? 0,
+        RennKm: p.Renn?.DistanceKm ?? 0);
 
     /// <summary>Sets your global display name.</summary>
     public Task<ApiResult> SetDisplayNameAsync(string displayName, CancellationToken ct = default)
@@ -382,7 +382,7 @@ public sealed partial class ConvoyApiClient : IDisposable
     /// <summary>
     /// The label falls back to the type, then to "?", so a booking line always has some text.
     /// </summary>
-    private static BookingLine ToLine(LineDto l) => new(l.Label ?? l.Type ?? "?", l.Amount, l.Note);
+    private static AbrechnungsZeile ToLine(LineDto l) => new(l.Label ?? l.Type ?? "?", l.Amount, l.Type ?? "", l.Note);
 
     private static Offer ToOffer(OfferDto o) => new(
         o.Id ?? "", o.FromCity ?? "", o.ToCity ?? "", o.Cargo ?? "",
@@ -413,4 +413,12 @@ public sealed partial class ConvoyApiClient : IDisposable
 
     public Task<AdminAntwort> MeldungErledigtAsync(string meldungId, string ergebnis, CancellationToken ct = default)
         => AdminSendenAsync($"api/mod/meldungen/{meldungId}/erledigt", new { ergebnis }, ct, null, false);
+
+    /// <summary>
+    /// A report without a status counts as OPEN; a missing reporter or target is shown as "?".
+    /// </summary>
+    private static Meldung ZuMeldung(MeldungDto m) => new(
+        m.Id ?? "", m.Reason ?? "", m.Context, m.Status ?? "OPEN", m.Outcome,
+        m.HandledAt, m.CreatedAt ?? DateTimeOffset.Now,
+        m.Reporter?.Id ?? "", m.Reporter?.DisplayName ?? "?", m.Target?.Id ?? "", m.Target?.DisplayName ?? "?");
 }

@@ -85,6 +85,12 @@ namespace SyvaVex
             if (wert != null) body.body[name] = wert;
         }
 
+        /// <summary>Ein Request-Body, den TemplateFeld Feld für Feld füllt.</summary>
+        private struct EvBody()
+        {
+            public Dictionary<string, object?> body = new();
+        }
+
         /// <summary>Zweck-Schlüssel und Anzeigetext der Ticket-Kategorien.</summary>
         public static readonly IReadOnlyList<(string Key, string Text)> TicketKategorien =
         [
@@ -633,6 +639,38 @@ namespace SyvaVex
         {
             public List<DirectoryDto> Companies { get; set; }
             public List<SubstituteDto> Substitutes { get; set; }
+            public OwnApplicationDto? OwnApplication { get; set; }
+            /// <summary>
+            /// Nullable so a missing threshold stays apart from a real 0.
+            /// </summary>
+            public int? VerificationMinJobs { get; set; }
+            public int? VerificationMinKm { get; set; }
+        }
+
+        private sealed class OwnApplicationDto
+        {
+            public string? CompanyId { get; set; }
+            public bool CompanyDone { get; set; }
+            public bool DriverRead { get; set; }
+            public string? Note { get; set; }
+            public bool NoteRead { get; set; }
+            public bool NoteReplyRead { get; set; }
+            public string? Stellenid { get; set; }
+            public string? Vorname { get; set; }
+            public string? CompanyName { get; set; }
+            public int? Jobs { get; set; }
+        }
+
+        private sealed class JobPostingDto
+        {
+            public string? Id { get; set; }
+            public string? Position { get; set; }
+            public string? Detail { get; set; }
+            public int MinGames { get; set; }
+            public int MinKm { get; set; }
+            public bool RequireVerified { get; set; }
+            public string? Note { get; set; }
+            public int Applicants { get; set; }
         }
 
         private sealed class SubstituteDto
@@ -684,6 +722,7 @@ namespace SyvaVex
             /// Nullable so a missing value stays apart from an explicit false.
             /// </summary>
             public bool? CanApply { get; set; }
+            public List<JobPostingDto>? OpenPostings { get; set; }
         }
 
         private sealed class ApplicationListResponse

@@ -24,6 +24,9 @@ public sealed partial class ConvoyApiClient
     public Task<(ApiResult Result, MeineKarte Karte)> KarteOeffnenAsync(CancellationToken ct = default)
         => KarteSendenAsync(new { all = true }, ct);
 
+    private Task<(ApiResult Result, MeineKarte Karte)> KarteSendenAsync(object body, CancellationToken ct)
+        => SaveMeineKarteAsync(body, ct);
+
     /// <summary>
     /// A null response maps to MeineKarte.Leer rather than null.
     /// </summary>
@@ -204,6 +207,13 @@ public sealed partial class ConvoyApiClient
             (l.Shortages ?? new()).Select(s => new Shortage(s.Need ?? "", s.Name ?? "", s.Value)).ToList(),
             l.Fit, l.FitThreshold > 0 ? l.FitThreshold : 75, l.FitBonusPercent > 0 ? l.FitBonusPercent : 3);
     }
+
+    /// <summary>
+    /// A missing driving block counts as no driving time at all.
+    /// </summary>
+    private static DrivingTime ToDriving(DrivingDto? d) => d is null ? DrivingTime.None : new DrivingTime(
+        d.DrivingMinutes, d.DayMinutes, d.UntilBreak, d.MaxMinutes, d.DayMaxMinutes, d.Warning, d.Over, d.DayOver,
+        d.Text ?? "", d.Resting, d.RestMinutes, d.RestDriving, d.RestStartedAt, d.RestEndsAt);
 
     /// <summary>
     /// A missing effect block means the item restores nothing in any of the three needs.

@@ -258,8 +258,8 @@ public sealed partial class ConvoyApiClient : IDisposable
     private static AdminSpieler ZuSpieler(SpielerDto u) => new(
         u.Id ?? "", u.Username ?? "", u.DisplayName ?? "", u.Email ?? "",
         u.CreatedAt, u.IsAdmin, u.BannedAt, u.BanReason, u.Jobs,
-        (u.Companies ?? new()).Select(c => new AdminFirmaKurz(
-            c.Id ?? "", c.Name ?? "?", c.Tag, c.Role ?? "DRIVER", c.Substitute)).ToList(),
+        (u.Companies ?? new()).Select(c => new Membership(
+            c.Id ?? "", c.Name ?? "?", c.Tag, c.Role ?? "DRIVER", 0, 0, c.Substitute)).ToList(),
         u.IsModerator, u.SuspendedUntil, u.SuspendReason, u.BannedUntil);
 
     /// <summary>

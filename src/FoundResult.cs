@@ -5,4 +5,4 @@ namespace SyvaVex;
 /// <summary>
 /// Result of a company lookup; Company may be null, so check it.
 /// </summary>
-public sealed record FoundResult(bool Success, string Message, CompanyInfo? Company);
+public sealed record FoundResult(bool Success, string Message, Membership? Company);

@@ -27,6 +27,9 @@ public sealed record GlobalFahrer(int Place, string UserId, string Name, bool Np
     };
 }
 
+/// <summary>Die Fahrer-Rangliste mit der laufenden Saison, falls gemeldet.</summary>
+public sealed record GlobalFahrerListe(IReadOnlyList<GlobalFahrer> Fahrer, SaisonInfo? Saison);
+
 /// <summary>
 /// Ein Liga-Saison-Abzeichen an einer Firma in der globalen Firmenrangliste
 /// (Host.GlobalFirmaInfo.LigaAwards): die Medaille ("🥇"/"🥈"/"🥉"/"🏅")

@@ -1,6 +1,10 @@
 namespace SyvaVex;
 
 /// <summary>
-/// Outcome of an account action: a success flag plus its message.
+/// Outcome of a server action: a success flag plus its message.
 /// </summary>
-public sealed record KontoAntwort(bool Success, string Message);
+public sealed record ApiResult(bool Success, string Message)
+{
+    public static ApiResult Ok(string message) => new(true, message);
+    public static ApiResult Fail(string message) => new(false, message);
+}

@@ -5,7 +5,7 @@ public sealed record LoginResult(
     bool Success,
     string Message,
     string DisplayName,
-    IReadOnlyList<CompanyInfo> Companies,
+    IReadOnlyList<Membership> Companies,
     string? AccessToken = null,
     string? AccessTokenId = null,
     string? UserId = null,

@@ -21,7 +21,7 @@ public sealed record Offer(
     bool Urgent = false,
 
     long? Net = null,
-    IReadOnlyList<BookingLine>? Costs = null,
+    IReadOnlyList<AbrechnungsZeile>? Costs = null,
     int? Minutes = null,
     long? NetPerHour = null,
     int? AnfahrtKm = null)

@@ -87,3 +87,6 @@ public sealed record ConversationList(
     int FriendRequests = 0,
     IReadOnlyList<KanalInfo>? Channels = null,
     int ChannelUnread = 0);
+
+/// <summary>Der Firmenkanal in der Konversationsliste, mit seinen ungelesenen Beiträgen.</summary>
+public sealed record KanalInfo(string CompanyId, string CompanyName, string? CompanyTag, int Unread);

@@ -20,6 +20,12 @@ public sealed record RankStanding(int Place, string DriverName, string Rank, int
     public override string ToString() => $"{Place}. {DriverName}, {Rank}";
 }
 
+/// <summary>One driver's line in the leaderboard or the per-driver table.</summary>
+public sealed record DriverStanding(int Rank, string DriverName, int DistanceKm, int Jobs, long Revenue);
+
+/// <summary>One month: jobs, distance, revenue — for the monthly chart.</summary>
+public sealed record MonthPoint(string Month, int Jobs, int DistanceKm, long Revenue);
+
 /// <summary>One day: jobs, revenue — for the daily chart.</summary>
 public sealed record DayPoint(string Label, int Jobs, long Revenue, bool IsToday)
 {

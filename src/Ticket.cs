@@ -30,3 +30,6 @@ public sealed record TicketInfo(
     /// </summary>
     public string Preview => Messages.Count == 0 ? "" : (Messages[^1].Body.Length > 90 ? Messages[^1].Body[..90] + "…" : Messages[^1].Body);
 }
+
+/// <summary>Antwort auf eine Ticket-Aktion; Ticket ist der Stand danach, falls geschickt.</summary>
+public sealed record TicketAntwort(bool Success, string Message, TicketInfo? Ticket);

@@ -125,10 +125,10 @@ public class LauncherTests
             UiText.Initialise(UiText.ReadPreference(file));
             Assert.True(UiText.English);
             Assert.Equal("today", UiText.T("heute"));
-            Assert.Equal("Steel Pipes", UiCargo.Display("Stahlrohre"));
+            Assert.Equal("Steel pipes", UiCargo.Display("Stahlrohre"));
             Assert.Equal("Stahlrohre", UiCargo.Canonical(" steel pipes "));
             Assert.Equal("Unbekannte Fracht", UiCargo.Display("Unbekannte Fracht"));
-            Assert.Equal("District Court Köln", UiSystemText.Court("Amtsgericht Köln"));
+            Assert.Equal("Köln Local Court", UiSystemText.Court("Amtsgericht Köln"));
             Assert.Equal("Ready", new StartGuideStep("01", "", "", true).Status);
             Assert.Equal("Drive 300 km this week", UiSystemText.Goal("Fahre diese Woche 300 km"));
         }
