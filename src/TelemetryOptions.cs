@@ -17,8 +17,8 @@ public sealed class TelemetryOptions
     /// </summary>
     public int PollIntervalMs { get; init; } = 100;
     public int MinDistanceKm { get; init; } = 1;
-    public string MapName { get; init; }
+    public string? MapName { get; init; }
     public string QueueDirectory { get; init; } = "queue";
-    public LocalSpeedLimitLearning SpeedLimitLearning { get; init; }
-    public Func<bool> SpeedLimitLearningEnabled { get; init; }
+    public LocalSpeedLimitLearning? SpeedLimitLearning { get; init; }
+    public Func<bool>? SpeedLimitLearningEnabled { get; init; }
 }

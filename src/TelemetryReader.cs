@@ -32,7 +32,11 @@ public sealed class TelemetryReader : IDisposable
 
 		try
 		{
-			_file = MemoryMappedFile.OpenExisting(_mapName, MemoryMappedFileRights.Read);
+			// Named maps exist only on Windows; elsewhere the game's memory is a file of the same name
+			// in the temp folder, and a missing file means the same as a missing map.
+			_file = OperatingSystem.IsWindows()
+				? MemoryMappedFile.OpenExisting(_mapName, MemoryMappedFileRights.Read)
+				: MemoryMappedFile.CreateFromFile(MapFile(_mapName), FileMode.Open, null, 0, MemoryMappedFileAccess.Read);
 			_view = _file.CreateViewAccessor(0, 32768, MemoryMappedFileAccess.Read);
 			return true;
 		}
@@ -48,6 +52,10 @@ public sealed class TelemetryReader : IDisposable
 			return false;
 		}
 	}
+
+	/// <summary>The file that stands in for the map where named maps do not exist.</summary>
+	internal static string MapFile(string mapName) =>
+		Path.Combine(Path.GetTempPath(), mapName.Replace('\\', '_').Replace('/', '_'));
 
 	public void Disconnect()
 	{

@@ -24,8 +24,11 @@ public sealed class TelemetrySimulator : IDisposable
         _log = log ?? Console.WriteLine;
         // Name and size must match what the reader opens; the view below covers the same 32768
         // bytes, and every offset written here must lie inside them.
-        _file = MemoryMappedFile.CreateOrOpen(mapName ?? DefaultMapName, 32768,
-            MemoryMappedFileAccess.ReadWrite);
+        // Without named maps (not Windows) the reader looks for a file of that name instead.
+        _file = OperatingSystem.IsWindows()
+            ? MemoryMappedFile.CreateOrOpen(mapName ?? DefaultMapName, 32768, MemoryMappedFileAccess.ReadWrite)
+            : MemoryMappedFile.CreateFromFile(TelemetryReader.MapFile(mapName ?? DefaultMapName),
+                FileMode.OpenOrCreate, null, 32768, MemoryMappedFileAccess.ReadWrite);
         _view = _file.CreateViewAccessor(0, 32768, MemoryMappedFileAccess.ReadWrite);
     }
 
