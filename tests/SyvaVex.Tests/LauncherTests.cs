@@ -131,6 +131,8 @@ public class LauncherTests
             Assert.Equal("Köln Local Court", UiSystemText.Court("Amtsgericht Köln"));
             Assert.Equal("Ready", new StartGuideStep("01", "", "", true).Status);
             Assert.Equal("Drive 300 km this week", UiSystemText.Goal("Fahre diese Woche 300 km"));
+            Assert.Equal("Connected to the game (ATS, plugin revision 12).", UiText.F("Mit dem Spiel verbunden ({0}, Plugin-Revision {1}).", "ATS", 12));
+            Assert.Equal("Attention, Reifenpanne. Links vorne. The towing service costs 250 euros.", new BreakdownNotice("TYRE", "Reifenpanne", "Links vorne.", 250, "DO-CC 1").Ansage);
         }
         finally
         {
