@@ -1,7 +1,6 @@
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text.Json;
-using System.Text.Json.Serialization;
 
 namespace SyvaVex;
 
@@ -12,16 +11,8 @@ namespace SyvaVex;
 /// </summary>
 public sealed class BackendClient : IDisposable
 {
-    /// <summary>
-    /// As in ConvoyApiClient: names go out camelCase, incoming names match regardless of case, and
-    /// null properties are left out of request bodies.
-    /// </summary>
-    private static readonly JsonSerializerOptions Json = new()
-    {
-        PropertyNamingPolicy = JsonNamingPolicy.CamelCase,
-        PropertyNameCaseInsensitive = true,
-        DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull,
-    };
+    /// <summary>ConvoyApiClient's conventions: camelCase out, any case in, null properties left out.</summary>
+    private static readonly JsonSerializerOptions Json = ConvoyApiClient.Json;
 
     private readonly HttpClient _http;
     private readonly Action<string> _log;
@@ -181,19 +172,12 @@ public sealed class BackendClient : IDisposable
             using var response = await _http.SendAsync(request, ct);
             var text = await response.Content.ReadAsStringAsync(ct);
             var status = (int)response.StatusCode;
-            return new Antwort(status, text, response.IsSuccessStatusCode ? "" : Fehlertext(status, text));
+            return new Antwort(status, text, response.IsSuccessStatusCode ? "" : await ConvoyApiClient.ReadErrorAsync(response, ct));
         }
         catch (Exception ex) when (ex is not OperationCanceledException || !ct.IsCancellationRequested)
         {
             return new Antwort(null, "", ex.Message);
         }
-    }
-
-    /// <summary>The server's message from {"error":{"code","message"}}, else the status code.</summary>
-    private static string Fehlertext(int status, string text)
-    {
-        var nachricht = Lesen<FehlerAntwort>(text)?.Error?.Message;
-        return string.IsNullOrWhiteSpace(nachricht) ? UiText.F("Der Server antwortete mit {0}.", status) : UiText.T(nachricht);
     }
 
     private static T? Lesen<T>(string text) where T : class
@@ -214,6 +198,4 @@ public sealed class BackendClient : IDisposable
     private sealed record JobAntwort(string? JobId, TourAbrechnung? Abrechnung, List<string>? Awards, string? Promotion);
     private sealed record VorfallAntwort(IncidentNotice? Case);
     private sealed record UhrAntwort(BreakdownNotice? Breakdown);
-    private sealed record FehlerAntwort(FehlerDto? Error);
-    private sealed record FehlerDto(string? Code, string? Message);
 }

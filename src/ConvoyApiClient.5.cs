@@ -181,7 +181,7 @@ public sealed partial class ConvoyApiClient : IDisposable
     /// still applies. Only JsonException is caught here, so other read failures reach the caller's
     /// catch.
     /// </summary>
-    private static async Task<string> ReadErrorAsync(HttpResponseMessage response, CancellationToken ct)
+    internal static async Task<string> ReadErrorAsync(HttpResponseMessage response, CancellationToken ct)
     {
         try
         {

@@ -20,7 +20,7 @@ namespace SyvaVex
         /// regardless of case, and null properties are left out of request bodies, so the server
         /// sees them as missing rather than as explicit null.
         /// </summary>
-        private static readonly JsonSerializerOptions Json = new JsonSerializerOptions
+        internal static readonly JsonSerializerOptions Json = new JsonSerializerOptions
         {
             PropertyNamingPolicy = JsonNamingPolicy.CamelCase,
             PropertyNameCaseInsensitive = true,
