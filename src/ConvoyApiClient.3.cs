@@ -435,5 +435,9 @@ public sealed partial class ConvoyApiClient : IDisposable
     public Task<ApiResult> SendConvoySignalAsync(string companyId, string eventId, string signal, CancellationToken ct = default)
         => SendAsync(HttpMethod.Post, $"api/companies/{companyId}/convoys/{eventId}/room/signal", new { signal }, ct);
 
-    public void Dispose() => _http.Dispose();
+    public void Dispose()
+    {
+        _http.Dispose();
+        _httpGeduldig.Dispose();
+    }
 }

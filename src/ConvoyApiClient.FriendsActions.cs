@@ -59,7 +59,8 @@ public sealed partial class ConvoyApiClient
                 return new FriendResult(false, fail, false);
             }
             // An empty or missing body still counts as success, with Accepted false.
-            var antwort = await response.Content.ReadFromJsonAsync<FriendActionResponse>(Json, ct);
+            var text = await response.Content.ReadAsStringAsync(ct);
+            var antwort = string.IsNullOrWhiteSpace(text) ? null : JsonSerializer.Deserialize<FriendActionResponse>(text, Json);
             return new FriendResult(true, "", antwort?.Accepted ?? false);
         }
         catch (Exception ex)

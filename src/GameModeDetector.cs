@@ -94,8 +94,9 @@ public sealed class GameModeDetector
     {
         foreach (var prozessName in SpielProzesse)
         {
-        // Each process is disposed in finally, including on early return.
-        foreach (var p in Process.GetProcessesByName(prozessName))
+        // Each process is disposed in finally; on early return the rest of the lookup as well.
+        var prozesse = Process.GetProcessesByName(prozessName);
+        foreach (var p in prozesse)
         {
             try
             {
@@ -104,7 +105,10 @@ public sealed class GameModeDetector
                     var datei = m.ModuleName ?? "";
                     // Name matching is by substring and ignores case.
                     if (MpModule.Any(mod => datei.Contains(mod, StringComparison.OrdinalIgnoreCase)))
+                    {
+                        foreach (var rest in prozesse) rest.Dispose();
                         return true;
+                    }
                 }
             }
             catch (Exception) { /* fremder Prozess, keine Rechte: ignorieren */ }

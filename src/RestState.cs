@@ -5,7 +5,7 @@ namespace SyvaVex;
 public sealed record RestState(bool Resting, string Reason)
 {
     /// <summary>Zustand, solange noch keine Telemetrie vorliegt.</summary>
-    public static readonly RestState Unknown = new(true, "offline");
+    public static readonly RestState Unknown = new(false, "offline");
 
     /// <summary>
     /// Reason is matched exactly and case-sensitively; any other value, null included, falls to
@@ -23,8 +23,8 @@ public sealed record RestState(bool Resting, string Reason)
     };
 
     /// <summary>
-    /// Resting is checked before Reason, so a resting truck always gets the rest hint, and Unknown
-    /// shows it too despite its "offline" reason.
+    /// Resting is checked before Reason, so a resting truck always gets the rest hint; Unknown is
+    /// not resting and gets the "offline" guidance.
     /// </summary>
     public string Hint => Resting
         ? UiText.T("Du stehst an der Rast. Greif zu.")

@@ -99,6 +99,8 @@ public sealed class TelemetrySimulator : IDisposable
         // At least 20 steps, so the start phase and the yard-entry phase, each 10 % of the drive,
         // still cover two steps.
         driveTicks = Math.Max(20, driveTicks);
+        // Share of the capacity added at the fuel stop; the curve goes on from the full tank.
+        var nachgetankt = 0f;
         for (var i = 1; i <= driveTicks; i++)
         {
             ct.ThrowIfCancellationRequested();
@@ -132,7 +134,7 @@ public sealed class TelemetrySimulator : IDisposable
             _view.Write(1064, kmh > 5 ? restkm / kmh * 3600 : 0);
 
             // Tank sinkt gleichmäßig über die Fahrt.
-            _view.Write(1000, scenario.TankCapacityLiters * (0.85f - 0.4f * (float)fortschritt));
+            _view.Write(1000, scenario.TankCapacityLiters * (0.85f - 0.4f * (float)fortschritt + nachgetankt));
             _view.Write(1008, restkm * 1.8f);
             _view.Write(4000, (ulong)scenario.Revenue);
             _spielminuten += 3;
@@ -142,7 +144,10 @@ public sealed class TelemetrySimulator : IDisposable
 
             // Tankstopp zur Hälfte der Fahrt
             if (i == driveTicks / 2)
+            {
                 await TankenAsync(scenario, step, ct);
+                nachgetankt = 0.98f - (0.85f - 0.4f * (float)fortschritt);
+            }
         }
 
         // --- Ziel erreicht, Auftrag abgeliefert ---
@@ -172,9 +177,8 @@ public sealed class TelemetrySimulator : IDisposable
     /// <summary>An der Tankstelle: Spielzeit läuft weiter, der Tank füllt sich.</summary>
     private async Task TankenAsync(Scenario scenario, TimeSpan step, CancellationToken ct)
     {
-        // The fill starts at 45 % of capacity, the level the fuel curve reaches at the end of the
-        // drive, not at the level actually reached at mid-trip.
-        var stand = scenario.TankCapacityLiters * 0.45f;
+        // The fill starts at the level the fuel curve has reached.
+        var stand = _view.ReadSingle(1000);
         var ziel = scenario.TankCapacityLiters * 0.98f;
         // Eight equal steps end exactly at 98 % of capacity.
         var schritt = (ziel - stand) / 8;
@@ -191,7 +195,7 @@ public sealed class TelemetrySimulator : IDisposable
         WriteBool(4308, false);
         Touch();
         await Task.Delay(step, ct);
-        _log($"[Simulator] Getankt: {ziel - scenario.TankCapacityLiters * 0.45f:N0} l.");
+        _log($"[Simulator] Getankt: {schritt * 8:N0} l.");
     }
 
     /// <summary>

@@ -120,6 +120,7 @@ public class ClientSocialLifeTests
         // Ohne Uhr, Ruhe und Lenkzeit die Platzhalter; ohne Lenkzeit-Block gilt die Lenkzeit als abgeschaltet.
         Assert.Same(GameClock.Unknown, life!.Clock);
         Assert.Same(RestState.Unknown, life.Rest);
+        Assert.StartsWith("Die Raststätte ist im Spiel.", life.Rest.Hint);
         Assert.Same(DrivingTime.None, life.Driving);
         Assert.True(life.LenkzeitOff);
         Assert.Equal((30, 5, 75, 3, 30), (life.Life.Worst, life.Life.PenaltyPercent, life.Life.FitThreshold, life.Life.FitBonusPercent, life.Life.Shortages[0].Value));
@@ -330,6 +331,9 @@ public class ClientSocialLifeTests
             "DELETE /api/friends/groups/members/u2"], Log(s, skip));
         s.Answer("DELETE", "api/friends/f9", """{"error":{"code":"not_found","message":"Keine Freundschaft."}}""", 404);
         Assert.Equal(new FriendResult(false, "Keine Freundschaft.", false), await api.RemoveFriendAsync("f9"));
+        // Ein Erfolg ohne Inhalt (204) bleibt ein Erfolg.
+        s.Answer("DELETE", "api/friends/f1", "", 204);
+        Assert.Equal(new FriendResult(true, "", false), await api.RemoveFriendAsync("f1"));
 
         // Ein abgelehntes Token meldet sich und gibt den festen Text.
         using var fremd = new ConvoyApiClient(s.Url, "falsch");
