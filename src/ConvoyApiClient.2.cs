@@ -1,5 +1,6 @@
 using System.Net;
 using System.Net.Http.Json;
+using System.Text.Json;
 using System.Text.Json.Serialization;
 
 namespace SyvaVex;
@@ -50,7 +51,8 @@ public sealed partial class ConvoyApiClient : IDisposable
             }
             // An empty body counts as success with an empty answer; the third value falls back to
             // false.
-            var antwort = await response.Content.ReadFromJsonAsync<AssistentDto>(Json, ct);
+            var text = await response.Content.ReadAsStringAsync(ct);
+            var antwort = string.IsNullOrWhiteSpace(text) ? null : JsonSerializer.Deserialize<AssistentDto>(text, Json);
             return new AssistentAntwort(true, antwort?.Antwort ?? "", antwort?.Ki ?? false);
         }
         catch (Exception e) { return new AssistentAntwort(false, e.Message, false); }
