@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Http.Json;
-using System.Text.Json;
 using System.Text.Json.Serialization;
 
 namespace SyvaVex;
@@ -51,8 +50,7 @@ public sealed partial class ConvoyApiClient : IDisposable
             }
             // An empty body counts as success with an empty answer; the third value falls back to
             // false.
-            var text = await response.Content.ReadAsStringAsync(ct);
-            var antwort = string.IsNullOrWhiteSpace(text) ? null : JsonSerializer.Deserialize<AssistentDto>(text, Json);
+            var antwort = await ReadBodyOrNullAsync<AssistentDto>(response, ct);
             return new AssistentAntwort(true, antwort?.Antwort ?? "", antwort?.Ki ?? false);
         }
         catch (Exception e) { return new AssistentAntwort(false, e.Message, false); }

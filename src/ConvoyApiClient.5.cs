@@ -175,6 +175,13 @@ public sealed partial class ConvoyApiClient : IDisposable
         catch (Exception ex) { return ApiResult.Fail(ex.Message); }
     }
 
+    /// <summary>Reads a success body as JSON; an empty body gives null instead of a JsonException.</summary>
+    private static async Task<T?> ReadBodyOrNullAsync<T>(HttpResponseMessage response, CancellationToken ct) where T : class
+    {
+        var text = await response.Content.ReadAsStringAsync(ct);
+        return string.IsNullOrWhiteSpace(text) ? null : JsonSerializer.Deserialize<T>(text, Json);
+    }
+
     /// <summary>
     /// Builds the user-facing error text. A server-supplied error message wins and is passed
     /// through UiText.T; a body that is not valid JSON is swallowed so the status-code fallback

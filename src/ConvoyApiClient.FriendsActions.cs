@@ -59,8 +59,7 @@ public sealed partial class ConvoyApiClient
                 return new FriendResult(false, fail, false);
             }
             // An empty or missing body still counts as success, with Accepted false.
-            var text = await response.Content.ReadAsStringAsync(ct);
-            var antwort = string.IsNullOrWhiteSpace(text) ? null : JsonSerializer.Deserialize<FriendActionResponse>(text, Json);
+            var antwort = await ReadBodyOrNullAsync<FriendActionResponse>(response, ct);
             return new FriendResult(true, "", antwort?.Accepted ?? false);
         }
         catch (Exception ex)

@@ -320,8 +320,7 @@ public sealed partial class ConvoyApiClient : IDisposable
                 var meldung = await ReadErrorAsync(response, ct);
                 return new AdminNeubewertung(false, meldung, 0, 0, false);
             }
-            var text = await response.Content.ReadAsStringAsync(ct);
-            var dto = string.IsNullOrWhiteSpace(text) ? null : JsonSerializer.Deserialize<NeubewertungDto>(text, Json);
+            var dto = await ReadBodyOrNullAsync<NeubewertungDto>(response, ct);
             // A successful status with an empty body still reports success, with Before and After
             // at 0 and Changed false.
             return new AdminNeubewertung(true, "", dto?.Before ?? 0, dto?.After ?? 0, dto?.Changed ?? false);

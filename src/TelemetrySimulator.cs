@@ -144,10 +144,7 @@ public sealed class TelemetrySimulator : IDisposable
 
             // Tankstopp zur Hälfte der Fahrt
             if (i == driveTicks / 2)
-            {
-                await TankenAsync(scenario, step, ct);
-                nachgetankt = 0.98f - (0.85f - 0.4f * (float)fortschritt);
-            }
+                nachgetankt = await TankenAsync(scenario, step, ct) / scenario.TankCapacityLiters;
         }
 
         // --- Ziel erreicht, Auftrag abgeliefert ---
@@ -174,8 +171,8 @@ public sealed class TelemetrySimulator : IDisposable
         _log("[Simulator] Szenario beendet.");
     }
 
-    /// <summary>An der Tankstelle: Spielzeit läuft weiter, der Tank füllt sich.</summary>
-    private async Task TankenAsync(Scenario scenario, TimeSpan step, CancellationToken ct)
+    /// <summary>An der Tankstelle: Spielzeit läuft weiter, der Tank füllt sich. Gibt die getankten Liter zurück.</summary>
+    private async Task<float> TankenAsync(Scenario scenario, TimeSpan step, CancellationToken ct)
     {
         // The fill starts at the level the fuel curve has reached.
         var stand = _view.ReadSingle(1000);
@@ -196,6 +193,7 @@ public sealed class TelemetrySimulator : IDisposable
         Touch();
         await Task.Delay(step, ct);
         _log($"[Simulator] Getankt: {schritt * 8:N0} l.");
+        return schritt * 8;
     }
 
     /// <summary>
