@@ -138,14 +138,14 @@ public sealed class BackendClient : IDisposable
     public async Task SyncClockAsync(uint gameMinutes, float timeScale, string truck, GameMode mode, bool parked,
         bool refueling, bool standing, double? x, double? z, float speedKmh, CancellationToken ct, bool onJob,
         string cityStart, string cityTarget, string cargoGeladen, float routeKm, double routeMinuten,
-        TelemetrySnapshot liveZeit)
+        TelemetrySnapshot snapshot)
     {
         var antwort = await SendAsync(HttpMethod.Post, "api/telemetry/clock", JsonContent.Create(new
         {
             gameMinutes, timeScale, truck, mode = GameModeDetector.ToApi(mode), parked, refueling, standing,
             x, z, speedKmh, onJob, cityStart, cityTarget, cargo = cargoGeladen, routeKm, routeMinutes = routeMinuten,
-            game = liveZeit.Game, paused = liveZeit.Paused, odometerKm = liveZeit.TruckOdometerKm,
-            fuelLiters = liveZeit.FuelLiters,
+            game = snapshot.Game, paused = snapshot.Paused, odometerKm = snapshot.TruckOdometerKm,
+            fuelLiters = snapshot.FuelLiters,
         }, options: Json), ct);
         if (antwort.Ok && Lesen<UhrAntwort>(antwort.Text)?.Breakdown is { } panne)
             BrokeDown?.Invoke(panne);

@@ -104,7 +104,7 @@ public sealed class CrashTracker
             return Abschliessen(now);
         }
 
-        var schnerzt = delta >= TrefferSchwelle;
+        var treffer = delta >= TrefferSchwelle;
         // This test comes after the base update, so damage during the quiet time is absorbed into
         // the base and never reported later.
         if (now < _ruheBis)
@@ -116,7 +116,7 @@ public sealed class CrashTracker
 
         // A reported crash with zero damage still opens an event; Max(0, delta) keeps its sum from
         // going negative.
-        if (schnerzt || gemeldeterUnfall)
+        if (treffer || gemeldeterUnfall)
         {
             // Ein Aufprall ist nicht ein Augenblick: Schaden und
             // Unfallmeldung kommen oft nacheinander an und werden

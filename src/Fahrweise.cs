@@ -45,7 +45,7 @@ public sealed class Fahrweise
             _letztesTempo = -1f;
             return;
         }
-        var s2 = takt.TotalSeconds;
+        var taktSekunden = takt.TotalSeconds;
 
         // Schaden: nur vorwaerts zaehlen - Reparatur zieht nicht ab.
         if (_letzterSchaden >= 0 && s.BodyDamage > _letzterSchaden)
@@ -61,19 +61,19 @@ public sealed class Fahrweise
             return; // Stand: keine Fahrweise
         }
 
-        _fahrSekunden += s2;
+        _fahrSekunden += taktSekunden;
         // Speeds of 250 and above are ignored as implausible for top speed.
         if (s.SpeedKmh > _topSpeed && s.SpeedKmh < 250f) _topSpeed = s.SpeedKmh;
         // A limit of 0 or less means no limit is known and never counts as speeding.
         if (s.SpeedLimitKmh > 0 && s.SpeedKmh > s.SpeedLimitKmh + ToleranzKmh)
-            _schnellSekunden += s2;
+            _schnellSekunden += taktSekunden;
 
         // Harte Bremsung: Verzoegerung je Sekunde; je Vorgang
         // einmal gezaehlt.
         if (_letztesTempo > 0)
         {
             // Example: 80 to 72 km/h over 0.5 s is 16 km/h per second, counted as hard.
-            var verzoegerung = (_letztesTempo - s.SpeedKmh) / s2;
+            var verzoegerung = (_letztesTempo - s.SpeedKmh) / taktSekunden;
             if (verzoegerung >= HartKmhJeSekunde && verzoegerung < UnmoeglichKmhJeSekunde)
             {
                 if (!_bremstNoch) _harteBremsungen++;

@@ -213,11 +213,11 @@ public sealed class JobTracker
                         || Math.Abs(s.DeliveredDistanceKm - _active.DeliveredDistanceBeimStart) > 0.01f
                         || (neuesLieferereignis && s.DeliveredRevenue > 0 && s.JobDelivered);
         // A cancellation always wins, even when a delivery proof was also seen.
-        var satenLieferung = geliefert && !abgebrochen;
+        var erfolgreicheLieferung = geliefert && !abgebrochen;
         _endeSeit = null;
         // Bis der Auftrag verschwunden ist, wird kein neuer begonnen.
         _awaitingJobClear = true;
-        if (!satenLieferung)
+        if (!erfolgreicheLieferung)
         {
             _log(UiText.F("Auftrag {0} -> {1} ohne Ablieferung beendet ", _active.FromCity, _active.ToCity)
                  + (abgebrochen ? "(abgebrochen)." : UiText.T("(kein Liefer-Beleg: Spielstand gewechselt oder Auftrag verfallen).")));

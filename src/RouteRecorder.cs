@@ -57,9 +57,9 @@ public sealed class RouteRecorder
         if (!s.SdkActive) return;
         // x, y and z are three consecutive doubles at fixed offsets in the shared memory; y is the
         // height and is used only in the plausibility check.
-        var x = view.ReadDouble(2200);
-        var y = view.ReadDouble(2208);
-        var z = view.ReadDouble(2216);
+        var x = view.ReadDouble(TelemetryOffsets.TruckPositionX);
+        var y = view.ReadDouble(TelemetryOffsets.TruckPositionY);
+        var z = view.ReadDouble(TelemetryOffsets.TruckPositionZ);
         if (!Plausibel(x, y, z))
         {
             // An implausible reading clears the current position but keeps the recorded points.

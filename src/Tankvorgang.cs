@@ -1,4 +1,4 @@
 namespace SyvaVex;
 
-/// <summary>La classe metier 'Tankvorgang'.</summary>
+/// <summary>Ein abgeschlossener Tankvorgang: getankte Liter, Lkw und Zeitpunkt.</summary>
 public sealed record Tankvorgang(string ExternalId, double Liters, string Truck, DateTimeOffset At);

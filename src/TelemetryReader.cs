@@ -13,7 +13,7 @@ public sealed class TelemetryReader : IDisposable
 
 	public TelemetryReader(string? mapName = null)
 	{
-		_mapName = mapName ?? "Local\\SCSTelemetry";
+		_mapName = mapName ?? TelemetryOffsets.MapName;
 	}
 
 	public bool IsConnected => _view is not null;
@@ -37,7 +37,7 @@ public sealed class TelemetryReader : IDisposable
 			_file = OperatingSystem.IsWindows()
 				? MemoryMappedFile.OpenExisting(_mapName, MemoryMappedFileRights.Read)
 				: MemoryMappedFile.CreateFromFile(MapFile(_mapName), FileMode.Open, null, 0, MemoryMappedFileAccess.Read);
-			_view = _file.CreateViewAccessor(0, 32768, MemoryMappedFileAccess.Read);
+			_view = _file.CreateViewAccessor(0, TelemetryOffsets.MapSize, MemoryMappedFileAccess.Read);
 			return true;
 		}
 		catch (FileNotFoundException)
@@ -77,60 +77,59 @@ public sealed class TelemetryReader : IDisposable
 			// Offsets must stay below the 32768-byte view. Speeds are converted from m/s by 3.6.
 			// Cruise speed is only read when the value at offset 40 is 12. Route time is clamped
 			// to one week (604800 s).
-			var snapshot = new TelemetrySnapshot
+			return new TelemetrySnapshot
 			{
-				SdkActive = ReadBool(view, 0),
-				Paused = ReadBool(view, 4),
-				Timestamp = view.ReadUInt64(8),
-				PluginRevision = view.ReadUInt32(40),
-				Game = view.ReadUInt32(52) == 2u ? "ATS" : "ETS2",
-				GameTimeMinutes = view.ReadUInt32(64),
-				TimeScale = view.ReadSingle(700),
-				OnJob = ReadBool(view, 4300),
-				JobFinished = ReadBool(view, 4301),
-				JobCancelled = ReadBool(view, 4302),
-				JobDelivered = ReadBool(view, 4303),
-				Fined = ReadBool(view, 4304),
-				FineOffence = ReadString(view, 3436, 32),
-				FineAmount = Math.Abs(view.ReadInt64(4216)),
-				Refueling = ReadBool(view, 4308),
-				Cargo = ReadString(view, 2620, 64),
-				CitySrc = ReadString(view, 3004, 64),
-				CityDst = ReadString(view, 2748, 64),
-				CompanySrc = ReadString(view, 3132, 64),
-				CompanyDst = ReadString(view, 2876, 64),
-				JobMarket = ReadString(view, 3404, 32),
+				SdkActive = ReadBool(view, TelemetryOffsets.SdkActive),
+				Paused = ReadBool(view, TelemetryOffsets.Paused),
+				Timestamp = view.ReadUInt64(TelemetryOffsets.Timestamp),
+				PluginRevision = view.ReadUInt32(TelemetryOffsets.PluginRevision),
+				Game = view.ReadUInt32(TelemetryOffsets.Game) == 2u ? "ATS" : "ETS2",
+				GameTimeMinutes = view.ReadUInt32(TelemetryOffsets.GameTimeAbs),
+				TimeScale = view.ReadSingle(TelemetryOffsets.TimeScale),
+				OnJob = ReadBool(view, TelemetryOffsets.OnJob),
+				JobFinished = ReadBool(view, TelemetryOffsets.JobFinished),
+				JobCancelled = ReadBool(view, TelemetryOffsets.JobCancelled),
+				JobDelivered = ReadBool(view, TelemetryOffsets.JobDelivered),
+				Fined = ReadBool(view, TelemetryOffsets.Fined),
+				FineOffence = ReadString(view, TelemetryOffsets.FineOffence, 32),
+				FineAmount = Math.Abs(view.ReadInt64(TelemetryOffsets.FineAmount)),
+				Refueling = ReadBool(view, TelemetryOffsets.Refuel),
+				Cargo = ReadString(view, TelemetryOffsets.CargoName, TelemetryOffsets.StringSize),
+				CitySrc = ReadString(view, TelemetryOffsets.CitySrc, TelemetryOffsets.StringSize),
+				CityDst = ReadString(view, TelemetryOffsets.CityDst, TelemetryOffsets.StringSize),
+				CompanySrc = ReadString(view, TelemetryOffsets.CompanySrc, TelemetryOffsets.StringSize),
+				CompanyDst = ReadString(view, TelemetryOffsets.CompanyDst, TelemetryOffsets.StringSize),
+				JobMarket = ReadString(view, TelemetryOffsets.JobMarket, 32),
 				Truck = BuildTruckName(view),
-				SpeedKmh = Math.Abs(view.ReadSingle(948)) * 3.6f,
-				SpeedLimitKmh = Math.Max(0, view.ReadSingle(1068)) * 3.6f,
-				CruiseControlSpeedKmh = view.ReadUInt32(40) == 12u ? CruiseSpeed(view.ReadSingle(988)) : null,
-				WorldX = view.ReadDouble(2200),
-				WorldY = view.ReadDouble(2208),
-				WorldZ = view.ReadDouble(2216),
-				Gear = view.ReadInt32(504),
-				RouteDistanceKm = Math.Max(0, view.ReadSingle(1060)) / 1000.0f,
-				RouteTime = TimeSpan.FromSeconds(Math.Clamp(view.ReadSingle(1064), 0, 7 * 24 * 60 * 60)),
-				FuelLiters = Math.Max(0, view.ReadSingle(1000)),
-				FuelCapacityLiters = Math.Max(0, view.ReadSingle(704)),
-				FuelRangeKm = Math.Max(0, view.ReadSingle(1008)),
-				EngineEnabled = ReadBool(view, 1576),
-				CargoMassKg = view.ReadSingle(748),
-				PlannedDistanceKm = view.ReadUInt32(100),
-				TruckOdometerKm = view.ReadSingle(1056),
-				CargoDamage = view.ReadSingle(1468),
-				JobIncome = view.ReadUInt64(4000),
-				WearEngine = Anteil(view.ReadSingle(1036)),
-				WearTransmission = Anteil(view.ReadSingle(1040)),
-				WearCabin = Anteil(view.ReadSingle(1044)),
-				WearChassis = Anteil(view.ReadSingle(1048)),
-				WearWheels = Anteil(view.ReadSingle(1052)),
-				DeliveredDistanceKm = view.ReadSingle(1460),
-				DeliveredCargoDamage = view.ReadSingle(1456),
-				DeliveredRevenue = view.ReadInt64(4208),
-				CancelledPenalty = view.ReadInt64(4200),
-				JobFinishedTime = view.ReadUInt32(448),
+				SpeedKmh = Math.Abs(view.ReadSingle(TelemetryOffsets.Speed)) * 3.6f,
+				SpeedLimitKmh = Math.Max(0, view.ReadSingle(TelemetryOffsets.SpeedLimit)) * 3.6f,
+				CruiseControlSpeedKmh = view.ReadUInt32(TelemetryOffsets.PluginRevision) == TelemetryOffsets.ExpectedRevision ? CruiseSpeed(view.ReadSingle(TelemetryOffsets.CruiseControlSpeed)) : null,
+				WorldX = view.ReadDouble(TelemetryOffsets.TruckPositionX),
+				WorldY = view.ReadDouble(TelemetryOffsets.TruckPositionY),
+				WorldZ = view.ReadDouble(TelemetryOffsets.TruckPositionZ),
+				Gear = view.ReadInt32(TelemetryOffsets.Gear),
+				RouteDistanceKm = Math.Max(0, view.ReadSingle(TelemetryOffsets.RouteDistance)) / 1000.0f,
+				RouteTime = TimeSpan.FromSeconds(Math.Clamp(view.ReadSingle(TelemetryOffsets.RouteTime), 0, 7 * 24 * 60 * 60)),
+				FuelLiters = Math.Max(0, view.ReadSingle(TelemetryOffsets.Fuel)),
+				FuelCapacityLiters = Math.Max(0, view.ReadSingle(TelemetryOffsets.FuelCapacity)),
+				FuelRangeKm = Math.Max(0, view.ReadSingle(TelemetryOffsets.FuelRange)),
+				EngineEnabled = ReadBool(view, TelemetryOffsets.EngineEnabled),
+				CargoMassKg = view.ReadSingle(TelemetryOffsets.CargoMass),
+				PlannedDistanceKm = view.ReadUInt32(TelemetryOffsets.PlannedDistanceKm),
+				TruckOdometerKm = view.ReadSingle(TelemetryOffsets.TruckOdometer),
+				CargoDamage = view.ReadSingle(TelemetryOffsets.CargoDamage),
+				JobIncome = view.ReadUInt64(TelemetryOffsets.JobIncome),
+				WearEngine = Anteil(view.ReadSingle(TelemetryOffsets.WearEngine)),
+				WearTransmission = Anteil(view.ReadSingle(TelemetryOffsets.WearTransmission)),
+				WearCabin = Anteil(view.ReadSingle(TelemetryOffsets.WearCabin)),
+				WearChassis = Anteil(view.ReadSingle(TelemetryOffsets.WearChassis)),
+				WearWheels = Anteil(view.ReadSingle(TelemetryOffsets.WearWheels)),
+				DeliveredDistanceKm = view.ReadSingle(TelemetryOffsets.JobDeliveredDistanceKm),
+				DeliveredCargoDamage = view.ReadSingle(TelemetryOffsets.JobDeliveredCargoDamage),
+				DeliveredRevenue = view.ReadInt64(TelemetryOffsets.JobDeliveredRevenue),
+				CancelledPenalty = view.ReadInt64(TelemetryOffsets.JobCancelledPenalty),
+				JobFinishedTime = view.ReadUInt32(TelemetryOffsets.JobFinishedTime),
 			};
-			return snapshot;
 		}
 		catch (Exception)
 		{
@@ -143,15 +142,15 @@ public sealed class TelemetryReader : IDisposable
 
 	private static string? BuildTruckName(MemoryMappedViewAccessor view)
 	{
-		var bank = ReadString(view, 2364, 64);
-		var model = ReadString(view, 2492, 64);
-		if (bank.Length == 0)
+		var brand = ReadString(view, TelemetryOffsets.TruckBrand, TelemetryOffsets.StringSize);
+		var model = ReadString(view, TelemetryOffsets.TruckName, TelemetryOffsets.StringSize);
+		if (brand.Length == 0)
 			return model;
 		if (model.Length == 0)
-			return bank;
+			return brand;
 		// A model name that already begins with the brand is kept as is: "Scania" and "Scania R"
 		// give "Scania R", while "Volvo" and "FH" give "Volvo FH".
-		return model.StartsWith(bank, StringComparison.OrdinalIgnoreCase) ? model : bank + " " + model;
+		return model.StartsWith(brand, StringComparison.OrdinalIgnoreCase) ? model : brand + " " + model;
 	}
 
 	private static bool ReadBool(MemoryMappedViewAccessor view, int offset) =>
@@ -171,7 +170,7 @@ public sealed class TelemetryReader : IDisposable
 	private static float Anteil(float wert) =>
 		float.IsFinite(wert) ? Math.Clamp(wert, 0, 1) : 0;
 
-	private static string ReadString(MemoryMappedViewAccessor view, int offset, int size = 64)
+	private static string ReadString(MemoryMappedViewAccessor view, int offset, int size = TelemetryOffsets.StringSize)
 	{
 		Span<byte> buffer = stackalloc byte[size];
 		for (var index = 0; index < size; index++)

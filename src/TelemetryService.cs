@@ -179,7 +179,7 @@ public sealed class TelemetryService
         var queue = new JobQueue(_options.QueueDirectory, Report);
         var tanken = new TankQueue(Path.Combine(_options.QueueDirectory, "tanken"), Report);
         var tracker = new JobTracker(_options.MinDistanceKm, Report);
-        var wal = new Tankwaechter(Report);
+        var tankwaechter = new Tankwaechter(Report);
         var strafen = new FineTracker(Report);
         var unfaelle = new CrashTracker(Report);
         var modes = new GameModeDetector(Report);
@@ -237,7 +237,7 @@ public sealed class TelemetryService
         // Meldungen laufen nebenher, damit eine hängende Verbindung Touraufzeichnung und
         // Tankerkennung nicht aufhält.
         var nebenbei = new List<Task>();
-        Task? lastTime = null;
+        Task? lastClockSync = null;
         var verbunden = false;
 
         // Only tasks that finished without fault are dropped; faulted ones stay in the list, so
@@ -272,8 +272,8 @@ public sealed class TelemetryService
                         snapshot.Game, snapshot.PluginRevision));
                     // The expected revision is fixed here; a differing plugin only produces a
                     // warning, reading carries on.
-                    if (snapshot.PluginRevision != 12u)
-                        Report(UiText.F("Achtung: Der Client ist auf Revision {0} ", 12u) +
+                    if (snapshot.PluginRevision != TelemetryOffsets.ExpectedRevision)
+                        Report(UiText.F("Achtung: Der Client ist auf Revision {0} ", TelemetryOffsets.ExpectedRevision) +
                                UiText.T("ausgelegt - bei abweichender Version können Werte falsch sein."));
                     verbunden = true;
                 }
@@ -290,7 +290,7 @@ public sealed class TelemetryService
                 var finished = tracker.Update(snapshot);
 
                 // Tankvorgänge verfolgen und melden.
-                var beendet = wal.Update(snapshot);
+                var beendet = tankwaechter.Update(snapshot);
                 if (beendet is not null)
                 {
                     tanken.Enqueue(beendet);
@@ -368,12 +368,12 @@ public sealed class TelemetryService
                 var altersSchwelle = snapshot.Standing ? TimeSpan.FromSeconds(15) : TimeSpan.FromSeconds(3);
                 // Only one clock sync is in flight at a time; a pending one makes this pass skip
                 // sending instead of stacking requests.
-                if (snapshot.GameTimeMinutes > 0 && (lastTime is null || lastTime.IsCompleted) &&
+                if (snapshot.GameTimeMinutes > 0 && (lastClockSync is null || lastClockSync.IsCompleted) &&
                     (stand != zuletztStand || DateTimeOffset.Now - zuletztZeitUebertragen > altersSchwelle))
                 {
                     zuletztZeitUebertragen = DateTimeOffset.Now;
                     zuletztStand = stand;
-                    lastTime = client.SyncClockAsync(snapshot.GameTimeMinutes, snapshot.TimeScale,
+                    lastClockSync = client.SyncClockAsync(snapshot.GameTimeMinutes, snapshot.TimeScale,
                         snapshot.Truck, modes.Current, snapshot.Parked, snapshot.Refueling,
                         snapshot.Standing,
                         recorder.AktuelleX, recorder.AktuelleZ, snapshot.SpeedKmh, ct,
@@ -381,8 +381,8 @@ public sealed class TelemetryService
                         cityTarget: snapshot.CityDst, cargoGeladen: snapshot.Cargo,
                         routeKm: snapshot.RouteDistanceKm,
                         routeMinuten: snapshot.RouteTime.TotalMinutes,
-                        liveZeit: snapshot);
-                    Nebenher(lastTime);
+                        snapshot: snapshot);
+                    Nebenher(lastClockSync);
                 }
 
                 // Sendewarteschlange regelmäßig leeren.

@@ -26,10 +26,10 @@ public sealed class TelemetrySimulator : IDisposable
         // bytes, and every offset written here must lie inside them.
         // Without named maps (not Windows) the reader looks for a file of that name instead.
         _file = OperatingSystem.IsWindows()
-            ? MemoryMappedFile.CreateOrOpen(mapName ?? DefaultMapName, 32768, MemoryMappedFileAccess.ReadWrite)
+            ? MemoryMappedFile.CreateOrOpen(mapName ?? DefaultMapName, TelemetryOffsets.MapSize, MemoryMappedFileAccess.ReadWrite)
             : MemoryMappedFile.CreateFromFile(TelemetryReader.MapFile(mapName ?? DefaultMapName),
-                FileMode.OpenOrCreate, null, 32768, MemoryMappedFileAccess.ReadWrite);
-        _view = _file.CreateViewAccessor(0, 32768, MemoryMappedFileAccess.ReadWrite);
+                FileMode.OpenOrCreate, null, TelemetryOffsets.MapSize, MemoryMappedFileAccess.ReadWrite);
+        _view = _file.CreateViewAccessor(0, TelemetryOffsets.MapSize, MemoryMappedFileAccess.ReadWrite);
     }
 
     /// <summary>
@@ -73,28 +73,28 @@ public sealed class TelemetrySimulator : IDisposable
         await IdleAsync(10, step, ct);                              // 2 s ohne Auftrag
 
         // --- Auftrag angenommen ---
-        WriteString(3004, scenario.CitySrc);
-        WriteString(2748, scenario.CityDst);
-        WriteString(3132, scenario.CompanySrc);
-        WriteString(2876, scenario.CompanyDst);
-        WriteString(2620, scenario.Cargo);
-        WriteString(3404, scenario.Market, 32);
-        _view.Write(748, scenario.CargoMassKg);
-        _view.Write(100, scenario.PlannedDistanceKm);
-        _view.Write(4000, (ulong)scenario.Revenue);
-        WriteBool(4300, true);
+        WriteString(TelemetryOffsets.CitySrc, scenario.CitySrc);
+        WriteString(TelemetryOffsets.CityDst, scenario.CityDst);
+        WriteString(TelemetryOffsets.CompanySrc, scenario.CompanySrc);
+        WriteString(TelemetryOffsets.CompanyDst, scenario.CompanyDst);
+        WriteString(TelemetryOffsets.CargoName, scenario.Cargo);
+        WriteString(TelemetryOffsets.JobMarket, scenario.Market, 32);
+        _view.Write(TelemetryOffsets.CargoMass, scenario.CargoMassKg);
+        _view.Write(TelemetryOffsets.PlannedDistanceKm, scenario.PlannedDistanceKm);
+        _view.Write(TelemetryOffsets.JobIncome, (ulong)scenario.Revenue);
+        WriteBool(TelemetryOffsets.OnJob, true);
         Touch();
         _log("[Simulator] Auftrag angenommen: " + scenario.CitySrc + " -> " + scenario.CityDst);
         await IdleAsync(10, step, ct);
 
         // --- Fahrt ---
-        var m90ProKmh = scenario.KmJeEchterStunde > 0 ? (float?)scenario.KmJeEchterStunde : null;
+        var kmJeStunde = scenario.KmJeEchterStunde > 0 ? (float?)scenario.KmJeEchterStunde : null;
         // Converts distance and speed into the number of steps, so the drive lasts about as long
         // in real time as the truck would need. Example: 734 km at 98 km/h is about 26964 s; with
         // 0.2 s steps that gives 134820 steps. A KmJeEchterStunde of zero or less falls back to 20
         // steps.
-        var driveTicks = m90ProKmh is { } a
-            ? (int)Math.Ceiling(scenario.DrivenDistanceKm / a * 3600 / step.TotalSeconds)
+        var driveTicks = kmJeStunde is { } tempo
+            ? (int)Math.Ceiling(scenario.DrivenDistanceKm / tempo * 3600 / step.TotalSeconds)
             : 20;
         // At least 20 steps, so the start phase and the yard-entry phase, each 10 % of the drive,
         // still cover two steps.
@@ -106,39 +106,38 @@ public sealed class TelemetrySimulator : IDisposable
             ct.ThrowIfCancellationRequested();
             var fortschritt = (double)i / driveTicks;
             var odometer = scenario.OdometerStartKm + scenario.DrivenDistanceKm * i / driveTicks;
-            float Wert;
+            float kmh;
             if (fortschritt < 0.1)          // Anfahrt
-                Wert = 45 + (float)fortschritt * 300;
+                kmh = 45 + (float)fortschritt * 300;
             else if (fortschritt > 0.9)     // Ausfahrt in den Hof
-                Wert = Math.Max(0, 80 - (float)(fortschritt - 0.9) * 700);
+                kmh = Math.Max(0, 80 - (float)(fortschritt - 0.9) * 700);
             else                            // Landstraße mit Wellen
-                Wert = 78 + (float)Math.Sin(i * 0.7) * 9;
-            var kmh = Wert;
+                kmh = 78 + (float)Math.Sin(i * 0.7) * 9;
             var restkm = scenario.DrivenDistanceKm * (1 - (float)fortschritt);
 
-            _view.Write(1056, odometer);
-            _view.Write(2200, (double)(scenario.StartX + (scenario.ZielX - scenario.StartX) * (float)fortschritt));
-            _view.Write(2208, 0.0);
-            _view.Write(2216, (double)(scenario.StartZ + (scenario.ZielZ - scenario.StartZ) * (float)fortschritt));
-            _view.Write(1468, scenario.CargoDamage * i / driveTicks);
-            _view.Write(948, kmh / 3.6f);
+            _view.Write(TelemetryOffsets.TruckOdometer, odometer);
+            _view.Write(TelemetryOffsets.TruckPositionX, (double)(scenario.StartX + (scenario.ZielX - scenario.StartX) * (float)fortschritt));
+            _view.Write(TelemetryOffsets.TruckPositionY, 0.0);
+            _view.Write(TelemetryOffsets.TruckPositionZ, (double)(scenario.StartZ + (scenario.ZielZ - scenario.StartZ) * (float)fortschritt));
+            _view.Write(TelemetryOffsets.CargoDamage, scenario.CargoDamage * i / driveTicks);
+            _view.Write(TelemetryOffsets.Speed, kmh / 3.6f);
             // Gear 0 below 10 km/h, otherwise 4 plus tens of km/h, capped at 12. Example: 78 km/h
             // gives gear 11.
             var gang = kmh < 10 ? 0 : Math.Min(12, 4 + (int)(kmh / 10));
-            _view.Write(504, gang);
-            _view.Write(508, gang);
-            _view.Write(1068, scenario.SpeedLimitKmh / 3.6f);
-            _view.Write(1060, restkm * 1000);
+            _view.Write(TelemetryOffsets.Gear, gang);
+            _view.Write(TelemetryOffsets.GearDashboard, gang);
+            _view.Write(TelemetryOffsets.SpeedLimit, scenario.SpeedLimitKmh / 3.6f);
+            _view.Write(TelemetryOffsets.RouteDistance, restkm * 1000);
             // Remaining time in seconds, only above 5 km/h, so a near-stop never divides by a tiny
             // speed.
-            _view.Write(1064, kmh > 5 ? restkm / kmh * 3600 : 0);
+            _view.Write(TelemetryOffsets.RouteTime, kmh > 5 ? restkm / kmh * 3600 : 0);
 
             // Tank sinkt gleichmäßig über die Fahrt.
-            _view.Write(1000, scenario.TankCapacityLiters * (0.85f - 0.4f * (float)fortschritt + nachgetankt));
-            _view.Write(1008, restkm * 1.8f);
-            _view.Write(4000, (ulong)scenario.Revenue);
+            _view.Write(TelemetryOffsets.Fuel, scenario.TankCapacityLiters * (0.85f - 0.4f * (float)fortschritt + nachgetankt));
+            _view.Write(TelemetryOffsets.FuelRange, restkm * 1.8f);
+            _view.Write(TelemetryOffsets.JobIncome, (ulong)scenario.Revenue);
             _spielminuten += 3;
-            _view.Write(64, _spielminuten);
+            _view.Write(TelemetryOffsets.GameTimeAbs, _spielminuten);
             Touch();
             await Task.Delay(step, ct);
 
@@ -148,20 +147,20 @@ public sealed class TelemetrySimulator : IDisposable
         }
 
         // --- Ziel erreicht, Auftrag abgeliefert ---
-        _view.Write(948, 0.0f);
-        _view.Write(1060, 0.0f);
-        _view.Write(1064, 0.0f);
+        _view.Write(TelemetryOffsets.Speed, 0.0f);
+        _view.Write(TelemetryOffsets.RouteDistance, 0.0f);
+        _view.Write(TelemetryOffsets.RouteTime, 0.0f);
         _log("[Simulator] Ziel erreicht.");
-        _view.Write(1460, scenario.DrivenDistanceKm);
-        _view.Write(1456, scenario.CargoDamage);
-        _view.Write(4208, scenario.Revenue);
-        _view.Write(448, _spielminuten);
+        _view.Write(TelemetryOffsets.JobDeliveredDistanceKm, scenario.DrivenDistanceKm);
+        _view.Write(TelemetryOffsets.JobDeliveredCargoDamage, scenario.CargoDamage);
+        _view.Write(TelemetryOffsets.JobDeliveredRevenue, scenario.Revenue);
+        _view.Write(TelemetryOffsets.JobFinishedTime, _spielminuten);
         // All job fields and the delivery flags are written before the single Touch, so a reader
         // that waits for a tick change sees them together.
-        WriteBool(4303, true);
-        WriteBool(4301, true);
+        WriteBool(TelemetryOffsets.JobDelivered, true);
+        WriteBool(TelemetryOffsets.JobFinished, true);
         // Clears the flag set when the job was accepted.
-        WriteBool(4300, false);
+        WriteBool(TelemetryOffsets.OnJob, false);
         Touch();
         _log($"[Simulator] Abgeliefert: {scenario.DrivenDistanceKm:0} km, {scenario.Revenue} Verdienst.");
 
@@ -175,21 +174,21 @@ public sealed class TelemetrySimulator : IDisposable
     private async Task<float> TankenAsync(Scenario scenario, TimeSpan step, CancellationToken ct)
     {
         // The fill starts at the level the fuel curve has reached.
-        var stand = _view.ReadSingle(1000);
+        var stand = _view.ReadSingle(TelemetryOffsets.Fuel);
         var ziel = scenario.TankCapacityLiters * 0.98f;
         // Eight equal steps end exactly at 98 % of capacity.
         var schritt = (ziel - stand) / 8;
-        _view.Write(948, 0.0f);
-        WriteBool(4308, true);
+        _view.Write(TelemetryOffsets.Speed, 0.0f);
+        WriteBool(TelemetryOffsets.Refuel, true);
         _log("[Simulator] An der Tankstelle.");
         for (var i = 0; i < 8; i++)
         {
             stand += schritt;
-            _view.Write(1000, stand);
+            _view.Write(TelemetryOffsets.Fuel, stand);
             Touch();
             await Task.Delay(step, ct);
         }
-        WriteBool(4308, false);
+        WriteBool(TelemetryOffsets.Refuel, false);
         Touch();
         await Task.Delay(step, ct);
         _log($"[Simulator] Getankt: {schritt * 8:N0} l.");
@@ -204,22 +203,22 @@ public sealed class TelemetrySimulator : IDisposable
     {
         // Clears the block eight bytes at a time; this relies on 32768 being a multiple of 8, so
         // the last write still fits.
-        for (var offset = 0; offset < 32768; offset += 8)
+        for (var offset = 0; offset < TelemetryOffsets.MapSize; offset += 8)
             _view.Write(offset, 0UL);
-        WriteBool(0, true);
-        _view.Write(40, 12u);
-        _view.Write(52, scenario.Game == "ATS" ? 2u : 1u);
-        _view.Write(1056, scenario.OdometerStartKm);
-        _view.Write(700, 19f);
+        WriteBool(TelemetryOffsets.SdkActive, true);
+        _view.Write(TelemetryOffsets.PluginRevision, TelemetryOffsets.ExpectedRevision);
+        _view.Write(TelemetryOffsets.Game, scenario.Game == "ATS" ? 2u : 1u);
+        _view.Write(TelemetryOffsets.TruckOdometer, scenario.OdometerStartKm);
+        _view.Write(TelemetryOffsets.TimeScale, 19f);
         // Game time continues across repeated runs; only the first run starts at 17790 minutes.
         _spielminuten = _spielminuten == 0 ? 17790u : _spielminuten;
-        _view.Write(64, _spielminuten);
-        _view.Write(704, scenario.TankCapacityLiters);
-        _view.Write(1000, scenario.TankCapacityLiters * 0.85f);
-        WriteBool(1576, true);
+        _view.Write(TelemetryOffsets.GameTimeAbs, _spielminuten);
+        _view.Write(TelemetryOffsets.FuelCapacity, scenario.TankCapacityLiters);
+        _view.Write(TelemetryOffsets.Fuel, scenario.TankCapacityLiters * 0.85f);
+        WriteBool(TelemetryOffsets.EngineEnabled, true);
         // The first word of the truck name, for example "Scania" from "Scania R 450".
-        WriteString(2364, scenario.Truck.Split(' ')[0]);
-        WriteString(2492, scenario.Truck);
+        WriteString(TelemetryOffsets.TruckBrand, scenario.Truck.Split(' ')[0]);
+        WriteString(TelemetryOffsets.TruckName, scenario.Truck);
         Touch();
     }
 
@@ -233,7 +232,7 @@ public sealed class TelemetrySimulator : IDisposable
     }
 
     /// <summary>Lebenszeichen.</summary>
-    private void Touch() => _view.Write(8, ++_tick);
+    private void Touch() => _view.Write(TelemetryOffsets.Timestamp, ++_tick);
 
     private void WriteBool(int offset, bool value) => _view.Write(offset, value ? (byte)1 : (byte)0);
 
@@ -241,7 +240,7 @@ public sealed class TelemetrySimulator : IDisposable
     /// Always writes size bytes and pads with zeros so a shorter value erases the old one. Longer
     /// text is cut off at the byte limit, possibly in the middle of a UTF-8 character.
     /// </summary>
-    private void WriteString(int offset, string value, int size = 64)
+    private void WriteString(int offset, string value, int size = TelemetryOffsets.StringSize)
     {
         var bytes = Encoding.UTF8.GetBytes(value);
         for (var i = 0; i < size; i++)
