@@ -147,7 +147,7 @@ public sealed partial class ConvoyApiClient : IDisposable
             m.UserId ?? "", MitAdminKennung(m.DisplayName, m.IsAdmin), m.Role ?? "DRIVER", m.Jobs, m.DistanceKm,
             m.Revenue, UiText.T(m.Rank?.Name ?? ""), ToRank(m.Rank),
             m.Live is null ? null : new MemberLive(m.Live.Truck, m.Live.Parked, m.Live.Refueling), m.Motto ?? "",
-            m.Accent ?? "#FF6B1A", m.HasAvatar, m.AvatarUpdatedAt, m.Substitute, m.SubstituteUntil,
+            m.Accent ?? AppearanceDesign.StandardAkzent, m.HasAvatar, m.AvatarUpdatedAt, m.Substitute, m.SubstituteUntil,
             m.IsAdmin, m.SupporterTier, m.WageMode, m.WageValue, m.WageMonthly, m.ProbationUntil, m.AbsentUntil, m.CompanyRank)).ToList();
     }
 

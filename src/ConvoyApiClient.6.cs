@@ -282,7 +282,7 @@ public sealed partial class ConvoyApiClient : IDisposable
             + (string.IsNullOrEmpty(fahrart) ? "" : "&fahrart=" + Uri.EscapeDataString(fahrart)), ct);
         var fahrer = (daten?.Drivers ?? new List<GlobalDriverDto>())
             .Select(d => new GlobalFahrer(d.Place, d.UserId ?? "", MitAdminKennung(d.Name ?? "?", d.IsAdmin), d.Npc,
-                d.Company ?? "", d.CompanyTag, d.Accent ?? "#FF6B1A", d.Motto ?? "",
+                d.Company ?? "", d.CompanyTag, d.Accent ?? AppearanceDesign.StandardAkzent, d.Motto ?? "",
                 d.HasAvatar, d.AvatarUpdatedAt, d.Rank, d.ShowcaseAward ?? "", d.ShowcaseIcon ?? "",
                 d.ShowcaseName ?? "", d.Jobs, d.DistanceKm, d.Revenue, d.IsAdmin, d.SupporterTier))
             .ToList();

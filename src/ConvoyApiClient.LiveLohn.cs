@@ -14,7 +14,7 @@ public sealed partial class ConvoyApiClient
         if (dto is null) return null;
         // A driver with no accent color gets "#FF6B1A".
         var fahrer = (dto.Drivers ?? new()).Select(d => new LiveFahrer(
-            d.UserId ?? "", d.Name ?? "?", d.Accent ?? "#FF6B1A", d.Truck, d.Trailer,
+            d.UserId ?? "", d.Name ?? "?", d.Accent ?? AppearanceDesign.StandardAkzent, d.Truck, d.Trailer,
             d.SpeedKmh, d.Parked, d.Refueling, d.City, d.OnJob,
             d.JobFrom, d.JobTo, d.Cargo, d.RouteKm, d.RouteMinutes, d.SeenAt, d.Lat, d.Lon,
             d.Exact, d.HasAvatar, d.AvatarUpdatedAt)).ToList();

@@ -32,6 +32,6 @@ public sealed record DriverProfile(
 {
     /// <summary>Platzhalter, solange noch kein Profil geladen ist.</summary>
     public static DriverProfile Leer(string userId, string name) => new(
-        userId, name, "", null, "haupt", "#FF6B1A",
+        userId, name, "", null, "haupt", AppearanceDesign.StandardAkzent,
         "", "", "", "", "", "", "", false, null);
 }

@@ -11,7 +11,7 @@ public sealed record MemberInfo(
     RankInfo? Rank = null,
     MemberLive? Live = null,
     string Motto = "",
-    string Accent = "#FF6B1A",
+    string Accent = AppearanceDesign.StandardAkzent,
     bool HasAvatar = false,
     DateTime? AvatarUpdatedAt = null,
     bool Substitute = false,

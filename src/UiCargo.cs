@@ -35,10 +35,10 @@ public static class UiCargo
             // Parenthesised cargo names inside the tariff are translated first, e.g. "Tarif
             // Kühlware (Milch)" translates "Milch".
             var cargo = Regex.Replace(m.Groups[1].Value, @"\(([^)]+)\)", c => "(" + Display(c.Groups[1].Value) + ")");
-            var weight = cargo.IndexOf(" (", StringComparison.Ordinal);
+            var bracket = cargo.IndexOf(" (", StringComparison.Ordinal);
             // Only the part before the first " (" goes through UiText.T; the bracketed suffix is
             // kept as is.
-            cargo = weight >= 0 ? UiText.T(cargo[..weight]) + cargo[weight..] : UiText.T(cargo);
+            cargo = bracket >= 0 ? UiText.T(cargo[..bracket]) + cargo[bracket..] : UiText.T(cargo);
             return "Rate for " + cargo + ": €" + m.Groups[2].Value + " per kilometre";
         });
         translated = Regex.Replace(translated, @"Aus (\d+) Touren deiner Spedition: im Schnitt ([\d.,]+) € je Kilometer\.", m =>
@@ -47,7 +47,7 @@ public static class UiCargo
         // reformatted in the UI culture.
         return Regex.Replace(translated, @"Aus (\d+) gefahrenen Touren (.+?) – (.+?): im Schnitt ([\d.]+) € auf (\d+) km\.", m =>
             $"Based on {m.Groups[1].Value} trips from {m.Groups[2].Value} to {m.Groups[3].Value}: an average of €{long.Parse(m.Groups[4].Value.Replace(".", ""), CultureInfo.InvariantCulture).ToString("N0", UiText.Culture)} over {m.Groups[5].Value} km.")
-            .Replace(" (mit Gewichtszuschlag)", " (including weight surcharge)")
+            .Replace(" (mit Gewichtszuschlag)", " (including bracket surcharge)")
             .Replace("Entfernung nach Lage der Städte geschätzt.", "Distance estimated from the cities' locations.");
     }
 }

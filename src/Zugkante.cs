@@ -15,7 +15,7 @@ public static class Zugkante
     {
         if (string.IsNullOrEmpty(seite)) return Nichts;
         // Dragging an edge outward grows the panel. E is tested before W, and S before N.
-        var w = seite!.Contains('E') ? dx : seite.Contains('W') ? -dx : 0d;
+        var w = seite.Contains('E') ? dx : seite.Contains('W') ? -dx : 0d;
         var h = seite.Contains('S') ? dy : seite.Contains('N') ? -dy : 0d;
         // A pure side edge changes only the width. The step is floored at 0.1 to avoid dividing by
         // zero, so dx 20 at step 2 gives 10.
