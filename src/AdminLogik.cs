@@ -1,5 +1,3 @@
-using System.Security.Cryptography;
-
 namespace SyvaVex;
 
 /// <summary>
@@ -23,10 +21,10 @@ public sealed record AdminTour(
     public string PerKmText => $"{PerKm} €/km";
 
     public string TariffText
-        => UiText.F("Tarif {0}: {1:N0} €", new object[] { TariffClass, TariffRevenue });
+        => UiText.F("Tarif {0}: {1:N0} €", TariffClass, TariffRevenue);
 
     public string GameText
-        => GameRevenue.HasValue ? UiText.F("Spiel meldete {0:N0} €", new object[] { GameRevenue }) : "";
+        => GameRevenue.HasValue ? UiText.F("Spiel meldete {0:N0} €", GameRevenue) : "";
 
     /// <summary>
     /// A missing finish time shows as empty. Otherwise the time is shown in this machine's time

@@ -55,13 +55,13 @@ public sealed record ConvoyEventInfo(
     string? Note, DateTimeOffset StartsAt, string CreatedBy,
     IReadOnlyList<string> Yes, IReadOnlyList<string> No, bool? MyAnswer)
 {
-    private static CultureInfo De => UiText.Culture;
+    private static CultureInfo Culture => UiText.Culture;
 
     /// <summary>
     /// Converts to the machine's local time before formatting.
     /// </summary>
     public string WhenText => StartsAt.ToLocalTime()
-        .ToString("dddd, d. MMMM · HH:mm", De) + UiText.T(" Uhr");
+        .ToString("dddd, d. MMMM · HH:mm", Culture) + UiText.T(" Uhr");
 
     public string CountdownText
     {
