@@ -269,11 +269,11 @@ public sealed partial class ConvoyApiClient : IDisposable
         // Days go out twice: as plain dates for all-day entries and as zone-based instants. For
         // example, 2024-03-10 in a zone at UTC+1 goes out as a local midnight carrying a +01:00
         // offset, so the server compares the same instant wherever the caller runs.
-        var request = $"fromDay={from:yyyy-MM-dd}&untilDay={until:yyyy-MM-dd}" +
+        var query = $"fromDay={from:yyyy-MM-dd}&untilDay={until:yyyy-MM-dd}" +
             $"&from={Uri.EscapeDataString(CalendarTime.DayStart(from, zone).ToString("o"))}" +
             $"&until={Uri.EscapeDataString(CalendarTime.DayStart(until, zone).ToString("o"))}";
         return (await GetAsync<PersonalCalendarResponse>(
-            $"api/me/calendar?{request}", ct))?.Entries ?? [];
+            $"api/me/calendar?{query}", ct))?.Entries ?? [];
     }
 
     public async Task<IReadOnlyList<ConvoyEventInfo>> GetCalendarConvoysAsync(
@@ -281,9 +281,9 @@ public sealed partial class ConvoyApiClient : IDisposable
     {
         // The convoy range uses the same zone-based day starts as the personal calendar, so both
         // views cover the same span for the same days.
-        var request = $"from={Uri.EscapeDataString(CalendarTime.DayStart(from, zone).ToString("o"))}" +
+        var query = $"from={Uri.EscapeDataString(CalendarTime.DayStart(from, zone).ToString("o"))}" +
             $"&until={Uri.EscapeDataString(CalendarTime.DayStart(until, zone).ToString("o"))}";
-        var list = await GetAsync<ConvoyListResponse>($"api/companies/{Uri.EscapeDataString(companyId)}/convoys?{request}", ct);
+        var list = await GetAsync<ConvoyListResponse>($"api/companies/{Uri.EscapeDataString(companyId)}/convoys?{query}", ct);
         // Entries without a start time are dropped here instead of getting the current time as in
         // GetConvoysAsync, so a calendar never shows an undated convoy as happening now.
         return (list?.Events ?? []).Where(e => e.StartsAt.HasValue).Select(e => new ConvoyEventInfo(

@@ -36,7 +36,7 @@ namespace SyvaVex
                 var body = new Dictionary<string, string> { ["text"] = text };
                 // The title is only sent when it is non-blank, and it is trimmed. The text is sent
                 // as given.
-                if (!string.IsNullOrWhiteSpace(titel)) body["title"] = titel!.Trim();
+                if (!string.IsNullOrWhiteSpace(titel)) body["title"] = titel.Trim();
                 using var antwort = await _http.PostAsJsonAsync("api/admin/durchsagen", body, Json, ct);
                 return antwort.IsSuccessStatusCode ? ApiResult.Ok("Durchgesagt.") : ApiResult.Fail(await ReadErrorAsync(antwort, ct));
             }
@@ -118,7 +118,7 @@ namespace SyvaVex
         /// </summary>
         public System.Threading.Tasks.Task<ApiResult> BuyTruckAsync(string companyId, string modelId, string? plate = null, System.Threading.CancellationToken ct = default) =>
             SendAsync(HttpMethod.Post, $"api/companies/{companyId}/fleet",
-                string.IsNullOrWhiteSpace(plate) ? (object)new { modelId } : new { modelId, plate = plate!.Trim() }, ct);
+                string.IsNullOrWhiteSpace(plate) ? (object)new { modelId } : new { modelId, plate = plate.Trim() }, ct);
 
         public System.Threading.Tasks.Task<ApiResult> RepairTruckAsync(string companyId, string truckId, System.Threading.CancellationToken ct = default) =>
             SendAsync(HttpMethod.Post, $"api/companies/{companyId}/fleet/{truckId}/repair", null, ct);
@@ -135,7 +135,7 @@ namespace SyvaVex
         /// </summary>
         public System.Threading.Tasks.Task<ApiResult> FinanceTruckAsync(string companyId, string modelId, int months, string? plate = null, System.Threading.CancellationToken ct = default) =>
             SendAsync(HttpMethod.Post, $"api/companies/{companyId}/fleet/finance",
-                string.IsNullOrWhiteSpace(plate) ? (object)new { modelId, months } : new { modelId, months, plate = plate!.Trim() }, ct);
+                string.IsNullOrWhiteSpace(plate) ? (object)new { modelId, months } : new { modelId, months, plate = plate.Trim() }, ct);
 
         /// <summary>Restschuld auf einmal tilgen.</summary>
         public System.Threading.Tasks.Task<ApiResult> PayoffLoanAsync(string companyId, string loanId, System.Threading.CancellationToken ct = default) =>
@@ -152,7 +152,7 @@ namespace SyvaVex
 
         public System.Threading.Tasks.Task<ApiResult> BuyTrailerAsync(string companyId, string modelId, string? plate = null, System.Threading.CancellationToken ct = default) =>
             SendAsync(HttpMethod.Post, $"api/companies/{companyId}/fleet/trailers",
-                string.IsNullOrWhiteSpace(plate) ? (object)new { modelId } : new { modelId, plate = plate!.Trim() }, ct);
+                string.IsNullOrWhiteSpace(plate) ? (object)new { modelId } : new { modelId, plate = plate.Trim() }, ct);
 
         /// <summary>
         /// An empty or null truckId sends an empty body, which this call uses for unhitching. Note

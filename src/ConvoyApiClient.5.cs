@@ -223,7 +223,7 @@ public sealed partial class ConvoyApiClient : IDisposable
 
     private static DriverRank? ToRank(RankDto? dto) => dto is null ? null
         : new DriverRank(dto.Id ?? "", UiText.T(dto.Name ?? ""), dto.Level, dto.Km,
-            dto.Next?.Name is { } nn ? UiText.T(nn) : null, dto.Next?.Km ?? 0,
+            dto.Next?.Name is { } next ? UiText.T(next) : null, dto.Next?.Km ?? 0,
             dto.ToNext, dto.Progress);
 
     /// <summary>

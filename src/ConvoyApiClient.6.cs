@@ -29,10 +29,10 @@ public sealed partial class ConvoyApiClient : IDisposable
     {
         // With eigene set, the "/meine" subpath is queried; otherwise all tenders of the company
         // are returned.
-        var basis = $"api/companies/{companyId}/ausschreibungen" + (eigene ? "/meine" : "");
-        var offen = await GetAsync<AusschreibungAntwort>(basis, ct);
+        var url = $"api/companies/{companyId}/ausschreibungen" + (eigene ? "/meine" : "");
+        var antwort = await GetAsync<AusschreibungAntwort>(url, ct);
         // A missing or failed response yields an empty list, never null.
-        return (offen?.Ausschreibungen ?? new()).Select(ToAusschreibung).ToList();
+        return (antwort?.Ausschreibungen ?? new()).Select(ToAusschreibung).ToList();
     }
 
     public Task<ApiResult> AusschreibenAsync(string companyId, string fromCity, string toCity, string cargo,
@@ -444,9 +444,8 @@ public sealed partial class ConvoyApiClient : IDisposable
     {
         var (antwort, daten) = await SendenMitAntwortAsync<ZweiFaktorAktivDto>(
             "api/auth/2fa/aktivieren", new { code = code.Trim() }, ct);
-        // The cast fixes the tuple element type. A missing code list becomes an empty list, which
-        // also happens when activation fails.
-        return (antwort, (IReadOnlyList<string>)(daten?.RecoveryCodes ?? new List<string>()));
+        // A missing code list becomes an empty list, which also happens when activation fails.
+        return (antwort, daten?.RecoveryCodes ?? new List<string>());
     }
 
     /// <summary>Abschalten: Passwort noetig, und einen aktuellen Code oder einen Sicherungscode.</summary>

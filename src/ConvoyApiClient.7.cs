@@ -77,16 +77,16 @@ namespace SyvaVex
         /// Setzt ein Feld im Body nur, wenn ein Wert vorhanden ist;
         /// fehlende Werte werden nicht geschickt.
         /// </summary>
-        private static void TemplateFeld(string name, string wert, ref EvBody body)
+        private static void FeldSetzen(string name, string wert, ref RequestBody body)
         {
             // A null value adds no key, so an existing entry stays untouched; an empty string is
-            // sent. body is passed by ref so the change lands on the caller's EvBody even if it is
+            // sent. body is passed by ref so the change lands on the caller's RequestBody even if it is
             // a struct.
             if (wert != null) body.body[name] = wert;
         }
 
-        /// <summary>Ein Request-Body, den TemplateFeld Feld für Feld füllt.</summary>
-        private struct EvBody()
+        /// <summary>Ein Request-Body, den FeldSetzen Feld für Feld füllt.</summary>
+        private struct RequestBody()
         {
             public Dictionary<string, object?> body = new();
         }

@@ -6,9 +6,6 @@ namespace SyvaVex;
 
 public sealed partial class ConvoyApiClient : IDisposable
 {
-    private sealed partial class ServerWartungDto
-    {
-    }
     /// <summary>
     /// Reply shapes are bound by property name, so renaming a property here changes which JSON
     /// field fills it. A field with no matching property is ignored, and a property with no

@@ -6,10 +6,6 @@ namespace SyvaVex;
 
 public sealed partial class ConvoyApiClient : IDisposable
 {
-    private sealed partial class LiveDto
-    {
-    }
-
     /// <summary>
     /// Every field of this shape is settable and has no constructor, so the deserializer fills it
     /// property by property. Lat and Lon are non-nullable, so a reply without coordinates yields 0

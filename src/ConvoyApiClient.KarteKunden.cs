@@ -45,7 +45,7 @@ public sealed partial class ConvoyApiClient
         var dto = await GetAsync<KundenAntwort>($"api/companies/{companyId}/jobs/kunden", ct);
         // A null response gives three empty lists, so callers never need a null check.
         if (dto is null)
-            return ((IReadOnlyList<Kunde>)Array.Empty<Kunde>(), (IReadOnlyList<Kundenstufe>)Array.Empty<Kundenstufe>(), (IReadOnlyList<Rahmenvertrag>)Array.Empty<Rahmenvertrag>());
+            return (Array.Empty<Kunde>(), Array.Empty<Kundenstufe>(), Array.Empty<Rahmenvertrag>());
         // A customer with no level is shown as "Neu", and a missing last tour time becomes the
         // local current time.
         var kunden = (dto.Kunden ?? new()).Select(k => new Kunde(

@@ -409,7 +409,7 @@ public sealed partial class ConvoyApiClient : IDisposable
         var assets = new Dictionary<string, byte[]>();
         // The design is sanitized first, and the asset ids are made distinct so each image is
         // fetched only once. A null design yields an empty dictionary without any request.
-        var ids = (design?.Sanitize().Decorations ?? (IEnumerable<DecorationPlacement>)Array.Empty<DecorationPlacement>())
+        var ids = (design?.Sanitize().Decorations ?? Array.Empty<DecorationPlacement>())
             .Select(d => d.AssetId).Distinct();
         foreach (var id in ids)
         {
