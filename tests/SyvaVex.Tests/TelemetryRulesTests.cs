@@ -152,23 +152,23 @@ public class TelemetryRulesTests
     [Fact]
     public void Tankwaechter_SumsOneRefuelling()
     {
-        var wal = new Tankwaechter();
+        var tankwaechter = new Tankwaechter();
         var s = new TelemetrySnapshot { FuelLiters = 300, FuelCapacityLiters = 400, Truck = "Scania" };
-        Assert.Null(wal.Update(s));
+        Assert.Null(tankwaechter.Update(s));
         // Je Schritt zählt ein Zuwachs bis 25 % des Tanks; ein Sprung darüber und die Pause nicht.
         foreach (var liter in new[] { 350f, 430f, 700f, 750f })
-            Assert.Null(wal.Update(s with { Refueling = true, FuelLiters = liter }));
-        Assert.Null(wal.Update(s with { Paused = true, FuelLiters = 900 }));
-        var vorgang = wal.Update(s with { FuelLiters = 750 });
+            Assert.Null(tankwaechter.Update(s with { Refueling = true, FuelLiters = liter }));
+        Assert.Null(tankwaechter.Update(s with { Paused = true, FuelLiters = 900 }));
+        var vorgang = tankwaechter.Update(s with { FuelLiters = 750 });
         Assert.Equal((180.0, "Scania"), (vorgang!.Liters, vorgang.Truck));
-        Assert.Null(wal.Update(s with { FuelLiters = 740 }));
+        Assert.Null(tankwaechter.Update(s with { FuelLiters = 740 }));
         // Unter einem Liter wird verworfen; ein leerer Messwert setzt die Basis neu.
-        Assert.Null(wal.Update(s with { Refueling = true, FuelLiters = 740.5f }));
-        Assert.Null(wal.Update(s with { FuelLiters = 740.5f }));
-        Assert.Null(wal.Update(s with { FuelLiters = 0 }));
-        Assert.Null(wal.Update(s with { Refueling = true, FuelLiters = 760 }));
-        Assert.Null(wal.Update(s with { Refueling = true, FuelLiters = 770 }));
-        Assert.Equal(10.0, wal.Update(s with { FuelLiters = 770 })!.Liters);
+        Assert.Null(tankwaechter.Update(s with { Refueling = true, FuelLiters = 740.5f }));
+        Assert.Null(tankwaechter.Update(s with { FuelLiters = 740.5f }));
+        Assert.Null(tankwaechter.Update(s with { FuelLiters = 0 }));
+        Assert.Null(tankwaechter.Update(s with { Refueling = true, FuelLiters = 760 }));
+        Assert.Null(tankwaechter.Update(s with { Refueling = true, FuelLiters = 770 }));
+        Assert.Equal(10.0, tankwaechter.Update(s with { FuelLiters = 770 })!.Liters);
     }
 
     [Fact]
